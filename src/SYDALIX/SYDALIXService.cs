@@ -1,0 +1,28 @@
+using Android.Gms.Gcm;
+using Android.App;
+using SYDALIXShared.Services;
+using Android.Util;
+using SYDALIXShared.Models;
+using SYDALIXShared.API;
+
+namespace SYDALIX
+{
+    public class SYDALIXService : GcmTaskService
+    {
+        /// <summary>
+        /// Both known tags report success without doing any work; any other tag reports failure.
+        /// </summary>
+        public override int OnRunTask(TaskParams taskParams)
+        {
+            switch (taskParams.Tag)
+            {
+                case "TAG_TASK_ONEOFF_LOG":
+
+                    return GcmNetworkManager.ResultSuccess;
+                case "TAG_TASK_PERIODIC_LOG":
+                    return GcmNetworkManager.ResultSuccess;
+            }
+            return GcmNetworkManager.ResultFailure;
+        }
+    }
+}
