@@ -31,13 +31,14 @@ namespace SYDALIX
         }
 
         /// <summary>
-        /// The built event is never passed to the tracker, so only queued hits are dispatched.
+        /// The built event is handed to the tracker and then dispatched at once with any queued hits.
         /// </summary>
         internal static void TrackEvents(string GAEventCategory, string EventToTrack)
         {
             EventBuilder eventBuilder = new EventBuilder();
             eventBuilder.SetCategory(GAEventCategory);
             eventBuilder.SetAction(EventToTrack);
+            tracker.Send(eventBuilder.Build());
             gaInstance.DispatchLocalHits();
         }
     }

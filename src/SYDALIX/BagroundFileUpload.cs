@@ -6,7 +6,6 @@ using SYDALIXShared.Models;
 using SYDALIXShared.Services;
 using Newtonsoft.Json;
 using Plugin.Connectivity;
-using Plugin.Connectivity.Abstractions;
 using System.Collections.Generic;
 using System.Linq;
 using static Android.Provider.MediaStore;

@@ -5,7 +5,6 @@ using Android.Views;
 using Android.Widget;
 using SYDALIXShared.Models;
 using Android.Content;
-using TalbeDex.Sahara.Mobile;
 using Plugin.Connectivity;
 using SYDALIXShared.Services;
 using System.Threading.Tasks;
@@ -173,7 +172,7 @@ namespace SYDALIX
                                 // The old saved credentials are removed first, then the new
                                 // password is saved encrypted. This keeps background token renewal
                                 // signing in with the new password.
-                                loginsave.DeleteCredentials(Constants.CustomerLicenseId, change.UserName);
+                                loginsave.DeleteCredentials(change.UserName, Constants.CustomerLicenseId);
 
                                 loginsave.SaveCredentials(loginsave, false);
                                 pd.Hide();

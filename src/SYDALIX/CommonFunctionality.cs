@@ -9,8 +9,6 @@ using Android.Preferences;
 using Android.Views;
 using SYDALIXShared;
 using SYDALIXShared.Models;
-using static Android.Provider.Settings;
-using static Xamarin.Essentials.Permissions;
 using Android;
 
 namespace SYDALIX

@@ -12,7 +12,6 @@ using SYDALIXShared.Services;
 using System.Linq;
 using Plugin.Connectivity;
 using System.Threading.Tasks;
-using Android.Support.V4.App;
 
 namespace SYDALIX
 {

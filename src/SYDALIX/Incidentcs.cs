@@ -17,25 +17,18 @@ using Android.Provider;
 using Java.IO;
 using Android.Support.V4.Content;
 using Xamarin.Essentials;
-using Android.OS.Storage;
-using Android.Net.Wifi;
 using Android.Locations;
 using Android.Graphics;
 using Android.Media;
 using Android.Graphics.Drawables;
 using Color = Android.Graphics.Color;
 using Location = LocationViewCell.Location;
-using Android.Content.Res;
+using LocationsDetailAPI = SYDALIXShared.Models.LocationsDetailAPI;
 using Android.Support.V7.Widget;
-using Android.Bluetooth;
-using Android.Util;
-using Android.Database;
-using SYDALIX.Resources;
 using System.IO;
 using Syncfusion.SfImageEditor.Android;
 using LocationViewCell;
 using Plugin.Connectivity;
-using Android.Support.V4.View;
 using System.Threading.Tasks;
 
 namespace SYDALIX

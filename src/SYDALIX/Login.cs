@@ -2,13 +2,11 @@ using Android.App;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
-using Android.Support.V4.App;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using System;
 using System.Collections.Generic;
-using Json_IncidentConfigData;
 using SYDALIXShared.Models;
 using Plugin.Connectivity;
 using Newtonsoft.Json;
@@ -16,24 +14,17 @@ using System.Threading.Tasks;
 using System.Linq;
 using SYDALIXShared;
 using SYDALIXShared.Services;
-using Plugin.Connectivity.Abstractions;
 using Android.Net;
-using SYDALIXShared.Services.RestAPIService;
 using System.Net.Http;
 using System.Text;
 using System.IO;
 using System.Diagnostics;
-using Android.Database;
 using Android.Provider;
-using Android.Text.Method;
 using Android.Views.InputMethods;
-using SYDALIXShared.Sydalix_Offline;
-using static Android.App.ActionBar;
 using Android.Hardware.Fingerprints;
 using Xamarin.Essentials;
 using System.Security.Cryptography;
 using Plugin.Fingerprint;
-using Plugin.Fingerprint.Abstractions;
 using Plugin.Permissions;
 using Xamarin.Auth;
 using Android;
@@ -41,20 +32,11 @@ using Android.Support.V4.Content;
 using Java.Security;
 using Javax.Crypto;
 using Android.Security.Keystore;
-using Java.Util;
-using Mac = Javax.Crypto.Mac;
-using Xamarin.Android.Net;
 using Android.Graphics.Drawables;
 using Android.Graphics;
-using Android.App.Admin;
 using SYDALIXShared.Sydalix_Startup;
-using Android.Text;
 using static System.Net.Mime.MediaTypeNames;
-using System.ComponentModel.Design;
-using Android.Animation;
 using static Android.Content.ClipData;
-using SYDALIXShared.Sydalix_MyTeamAddNewEditIncident;
-using SYDALIXShared.Syncfusion;
 
 namespace SYDALIX
 {
@@ -364,7 +346,7 @@ namespace SYDALIX
                 touchidimg.Enabled = false;
                 touchidimg.Selected = false;
             }
-            if (customerLicenseIds.Count > 1)
+            else if (customerLicenseIds.Count > 1)
             {
                 touchid.Enabled = false;
                 touchidimg.Enabled = false;

@@ -11,6 +11,7 @@ using Android.Widget;
 using Android.Content.PM;
 using SYDALIXShared;
 using SYDALIXShared.Models;
+using LocationsDetailAPI = SYDALIXShared.Models.LocationsDetailAPI;
 using SYDALIXShared.Services;
 using Newtonsoft.Json;
 using Plugin.Connectivity;

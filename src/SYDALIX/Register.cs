@@ -5,16 +5,11 @@ using Android.Content;
 using Android.OS;
 using Android.Widget;
 using Android.Views;
-using Android.Views.Animations;
 using System.Threading.Tasks;
 using Android.Views.InputMethods;
 using Android.Graphics;
-using Android.Util;
-using Android.Text;
-using Android.Text.Format;
 using SYDALIXShared;
 using Plugin.Connectivity;
-using Plugin.Connectivity.Abstractions;
 using SYDALIXShared.Models;
 
 namespace SYDALIX

@@ -1,12 +1,12 @@
 using Android.Gms.Gcm;
 using Android.App;
 using SYDALIXShared.Services;
-using Android.Util;
 using SYDALIXShared.Models;
-using SYDALIXShared.API;
 
 namespace SYDALIX
 {
+    [Service(Exported = true, Permission = "com.google.android.gms.permission.BIND_NETWORK_TASK_SERVICE")]
+    [IntentFilter(new[] { "com.google.android.gms.gcm.ACTION_TASK_READY" })]
     public class SYDALIXService : GcmTaskService
     {
         /// <summary>

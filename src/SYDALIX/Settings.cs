@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Text;
-using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Plugin.Fingerprint;

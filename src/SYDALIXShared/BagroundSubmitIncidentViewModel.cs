@@ -86,7 +86,7 @@ namespace SYDALIXShared
                                         // A file is marked sent only when the response lists no
                                         // errors. Errors must be non-null here or this line
                                         // throws.
-                                        incidentFile.UpdateIncidentFile(incidentFileData[j].ID);
+                                        SQLiteHelper.getObject.UpdateDataByQuery<IncidentFile>("update IncidentFile set IsUploaded=1 where ID=?", incidentFileData[j].ID);
                                     }
                                 }
                             }

@@ -45,7 +45,7 @@ namespace SYDALIXShared
         [MaxLength(100)]
         public string Extension { get; set; }
         /// <summary>
-        /// Set to 1 only by UpdateIncidentFile, and only those rows can be removed by
+        /// Set to 1 once the file is sent, and only those rows can be removed by
         /// DeleteIncidentFile.
         /// </summary>
         public bool IsUploaded { get; set; }

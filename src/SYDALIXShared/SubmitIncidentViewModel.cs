@@ -22,7 +22,7 @@ namespace SYDALIXShared
         public GeoDataModel GeoData { get; set; }
         public string OccurrenceDateTime { get; set; }
         public PeopleInvolvedModel PeopleInvolved { get; set; }
-        public List<LocationsDetailAPI> Locations { get; set; } 
+        public List<Models.LocationsDetailAPI> Locations { get; set; } 
         /// <summary>
         /// Loads the location tree for the given user, using the token and licence id held in
         /// Constants.

@@ -8,9 +8,9 @@ namespace SYDALIXShared.Services
         public static string DbPath { get; set; }
         /// <summary>
         /// Used when no on-premise domain is set. The login call removes the "msa/" part of this
-        /// URL.
+        /// URL. The environment variable MSA_BASE_URI, when set, takes the place of the default.
         /// </summary>
-        public static readonly string BaseURI = "https://msa.service.example/msa/";
+        public static readonly string BaseURI = System.Environment.GetEnvironmentVariable("MSA_BASE_URI") ?? "https://msa.service.example/msa/";
 
         /// <summary>
         /// Key names for the credentials kept in the keychain.
