@@ -16,7 +16,7 @@ namespace Android.OS
 
     public static class Process
     {
-        public static int MyPid() => Environment.ProcessId;
+        public static int MyPid() => System.Environment.ProcessId;
         public static void KillProcess(int pid) => Phone.End();
     }
 

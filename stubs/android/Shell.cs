@@ -310,6 +310,7 @@ namespace HostDevice
         static View Find(string name)
         {
             var hit = Visible().FirstOrDefault(v => v.name == name);
+            if (hit.view == null) hit = Visible().FirstOrDefault(v => v.name == null && v.view is Button b && b.Text == name);
             return hit.view ?? throw new DeviceError("no visible view " + name);
         }
 

@@ -65,6 +65,7 @@ namespace Android.Views
 
         public void SetBackgroundColor(Android.Graphics.Color color) { }
         public void SetBackgroundResource(int resid) { }
+        public void SetPadding(int left, int top, int right, int bottom) { }
         public bool RequestFocus() { Focused = this; return true; }
         public void ClearFocus() { if (Focused == this) Focused = null; }
 

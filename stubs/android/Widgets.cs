@@ -173,9 +173,29 @@ namespace Android.Widget
         }
     }
 
+    /// <summary>Rows of the framework's simple_list_item_1 showing each item's text.</summary>
+    public class ArrayAdapter<T> : BaseAdapter<T>
+    {
+        readonly Context context;
+        readonly int resource;
+        readonly IList<T> items;
+        public ArrayAdapter(Context context, int resource, IList<T> objects) { this.context = context; this.resource = resource; items = objects; }
+        public override T this[int position] => items[position];
+        public override int Count => items.Count;
+        public override long GetItemId(int position) => position;
+        public override View GetView(int position, View convertView, ViewGroup parent)
+        {
+            var view = convertView ?? LayoutInflater.From(context).Inflate(resource, parent, false);
+            view.FindViewById<TextView>(Android.Resource.Id.Text1).Text = items[position]?.ToString();
+            return view;
+        }
+    }
+
     public abstract class AdapterView : ViewGroup
     {
         protected AdapterView(Context context) : base(context) { }
+
+        public abstract Java.Lang.Object GetItemAtPosition(int position);
 
         public class ItemClickEventArgs : EventArgs
         {
@@ -215,7 +235,7 @@ namespace Android.Widget
         internal virtual void OnAdapterSet() { }
         public event EventHandler<ItemClickEventArgs> ItemClick;
         public event EventHandler<ItemSelectedEventArgs> ItemSelected;
-        public Java.Lang.Object GetItemAtPosition(int position) => adapter?.GetItem(position);
+        public override Java.Lang.Object GetItemAtPosition(int position) => adapter?.GetItem(position);
 
         internal void RaiseItemClick(View view, int position) =>
             ItemClick?.Invoke(this, new ItemClickEventArgs(this, view, position, adapter.GetItemId(position)));
@@ -249,6 +269,8 @@ namespace Android.Widget
         }
 
         internal override IEnumerable<View> Children => Rows;
+
+        public void ClearTextFilter() { }
 
         /// <summary>A tap on row N.</summary>
         internal void ClickItem(int position) => RaiseItemClick(Rows[position], position);

@@ -2,6 +2,8 @@ using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace SYDALIX.Tests;
 
 /// <summary>The repository's folders and built programs.</summary>
