@@ -41,14 +41,14 @@ namespace SYDALIX
         }
 
         /// <summary>
-        /// The value argument becomes the preference name and the key argument becomes the stored
-        /// string. The value also replaces the static PREFERENCE_ACCESS_KEY, which later reads use
-        /// as a name or as a default, for every instance.
+        /// Stores value under the preference named key. The value also replaces the static
+        /// PREFERENCE_ACCESS_KEY, which later reads use as a name or as a default, for every
+        /// instance.
         /// </summary>
         public void AddStringToUserDefaults(string value, string key)
         {
             PREFERENCE_ACCESS_KEY = value;
-            mSharedPreferencesEditor.PutString(PREFERENCE_ACCESS_KEY, key);
+            mSharedPreferencesEditor.PutString(key, value);
             mSharedPreferencesEditor.Commit();
         }
 
@@ -93,9 +93,8 @@ namespace SYDALIX
 
         public string GetStringFromSharedPreference(string key)
         {
-            // Reads the preference named by PREFERENCE_ACCESS_KEY. The key argument is used only
-            // as the default.
-            return mSharedPreferences.GetString(PREFERENCE_ACCESS_KEY, key);
+            // Returns null when the key has never been stored.
+            return mSharedPreferences.GetString(key, null);
         }
 
         public string GetStringFromSharedPreferencebg(string key)

@@ -85,6 +85,11 @@ namespace SYDALIX
             }
 
             public Location Instance { get; private set; }
+
+            public override string ToString()
+            {
+                return Instance.Name;
+            }
         }
     }
 }

@@ -251,6 +251,8 @@ namespace Android.Content
                         else prefs.values[change.Key] = change.Value;
                     File.WriteAllText(prefs.file, JsonConvert.SerializeObject(prefs.values));
                 }
+                changes.Clear();
+                clear = false;
                 return true;
             }
             public void Apply() => Commit();
