@@ -164,6 +164,8 @@ namespace HostDevice
             DataDir = Path.GetFullPath(dataDir);
             Directory.CreateDirectory(GalleryDir);
             Environment.SetEnvironmentVariable("HOME", DataDir);
+            // The app's personal folder, where SQLiteHelper keeps SYDALIX.db3.
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create));
             ReadManifest();
             Ui = new Looper();
             SynchronizationContext.SetSynchronizationContext(null);
