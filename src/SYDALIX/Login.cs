@@ -614,6 +614,7 @@ namespace SYDALIX
                     }
                     else
                     {
+                        pd.Dismiss();
                         errormessage.Text = uIStyles.AddLangStringsMessage("MobileApp:Invalid:Username:or:Password");
                         errormessage.Visibility = ViewStates.Visible;
                         AnalyticsManager.TrackEvents("OfflineLogin", "Fail");
