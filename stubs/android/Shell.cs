@@ -250,7 +250,8 @@ namespace HostDevice
                         return null;
                     }
                 case "task":
-                    return Tasks.Run(Arg(parts, 1));
+                    Phone.Event(Tasks.Run(Arg(parts, 1)));
+                    return null;
                 case "back":
                     top?.OnUserInteraction();
                     if (dialog != null)
