@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
+using SYDALIXShared.Services;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -117,3 +118,30 @@ sealed class Device : IDisposable
         catch (Exception) { }
     }
 }
+
+/// <summary>
+/// The app's own code in the test process: one phone, booted once as on a first start (Login
+/// opens) with its storage in a new folder, shared by the tests of the "phone" collection.
+/// </summary>
+public sealed class BootedPhone
+{
+    public BootedPhone()
+    {
+        var dir = Repo.NewFolder();
+        // The app's personal folder, where SQLiteHelper keeps the database, inside the phone's folder.
+        Environment.SetEnvironmentVariable("HOME", dir);
+        Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create));
+        HostDevice.Phone.Boot(typeof(Login).Assembly, dir);
+    }
+
+    /// <summary>Nobody signed in, as after a start: the values sign-in fills are empty again.</summary>
+    public void Reset()
+    {
+        Constants.UserName = Constants.CustomerLicenseId = Constants.AccessToken = null;
+        Constants.AccessTokenResponseModel = null;
+        Constants.EventsType = null;
+    }
+}
+
+[CollectionDefinition("phone")]
+public class PhoneCollection : ICollectionFixture<BootedPhone> { }
