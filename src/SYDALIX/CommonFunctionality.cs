@@ -222,9 +222,8 @@ namespace SYDALIX
 
         /// <summary>
         /// Flattens the tree depth-first, with each parent placed before its children. A root's
-        /// Level comes from the API. Its descendants get its position plus one, and one more for
-        /// each further step down. For example, the children of the third root get Level 3 and its
-        /// grandchildren get Level 4.
+        /// Level comes from the API. Its children get its Level plus one, and one more for each
+        /// further step down.
         /// </summary>
         public List<LocationViewCell.Location> CombineHierarchyItems(SYDALIXShared.Models.LocationsDetailAPI[] _locations)
         {
@@ -251,7 +250,7 @@ namespace SYDALIX
                     locationsList.Add(location);
                 }
 
-                structureLocation(LocationArray[settingIndex], settingIndex + 1);
+                structureLocation(LocationArray[settingIndex], location.Level + 1);
             }
 
             return locationsList;

@@ -184,8 +184,8 @@ namespace SYDALIX
 
         /// <summary>
         /// Each word is matched on its own, case-insensitively, and the results are appended. For
-        /// example, "north gate" returns every name with "north", then every name with "gate", so a
-        /// name containing both appears twice.
+        /// example, "north gate" returns every name with "north", then every name with "gate"; a
+        /// name containing both appears once.
         /// </summary>
         private List<LocationViewCell.Location> LocationSearch(string searchString)
         {
@@ -200,7 +200,7 @@ namespace SYDALIX
                 IEnumerable<LocationViewCell.Location> matches = Hierarchylocations.Where(p => p.Name.IndexOf(word, StringComparison.OrdinalIgnoreCase) >= 0);
                 foundLocations.AddRange(matches);
             }
-            return foundLocations.ToList();
+            return foundLocations.Distinct().ToList();
         }
 
         /// <summary>

@@ -33,7 +33,7 @@ public class LocationTests
     {
         var rows = Flatten();
         Assert.Equal(new[] { "Head Office", "Reception", "Front Desk", "Warehouse", "North Plant", "Boiler House", "North Gate", "Car Park" }, rows.Select(r => r.Name));
-        Assert.Equal(new[] { 0, 1, 2, 1, 0 }, rows.Take(5).Select(r => r.Level));
+        Assert.Equal(new[] { 0, 1, 2, 1, 0, 1, 1, 1 }, rows.Select(r => r.Level));
         Assert.Equal(11, rows[2].ParentId);
         Assert.Equal("Site", rows[4].Type);
     }
@@ -60,7 +60,7 @@ public class LocationTests
             HostDevice.Phone.Ui.Call(() => { Application.Context.StartActivity(new Intent(Application.Context, typeof(MyDefaultLocations))); return 0; });
             HostDevice.Phone.Ui.WaitIdle();
             Assert.Equal(8, Rows(HostDevice.Shell.Screen()).Length);
-            Assert.Equal(new[] { "North Plant", "North Gate" }, Rows(HostDevice.Shell.Execute("type searchlocation NORTH")));
+            Assert.Equal(new[] { "North Plant", "North Gate" }, Rows(HostDevice.Shell.Execute("type searchlocation north PLANT")));
             Assert.Equal(8, Rows(HostDevice.Shell.Execute("type searchlocation")).Length);
             Assert.Equal(new[] { "North Gate", "Reception" }, Rows(HostDevice.Shell.Execute("type searchlocation gate  reception")));
             Assert.Contains("== SYDALIX ==", HostDevice.Shell.Execute("item locationlist 0"));
