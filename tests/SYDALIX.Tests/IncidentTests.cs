@@ -122,6 +122,7 @@ public class IncidentTests
 
         var done = phone.Do("tap submitincidentdonebtn");
         Assert.Contains("message: Your submission was successful.", done);
+        Assert.Contains("log: analytics hit: category=Success action=SubmitIncidentOnline", done);
         var incident = Assert.Single(Incidents(server));
         var json = File.ReadAllText(Path.Combine(incident, "incident.json"));
         Assert.Contains("\"eventTypeKey\":\"INJURY\"", json);
