@@ -22,7 +22,6 @@ namespace Android.App
         public string Label { get; set; }
         public string Theme { get; set; }
         public bool MainLauncher { get; set; }
-        public bool NoHistory { get; set; }
         public ScreenOrientation ScreenOrientation { get; set; }
         public Android.Views.SoftInput WindowSoftInputMode { get; set; }
     }
@@ -84,17 +83,15 @@ namespace Android.App
         }
 
         internal void Create() { OnCreate(null); state = State.Created; }
-        internal void Start() { if (state == State.Created) { if (stopped) OnRestart(); OnStart(); state = State.Started; } }
+        internal void Start() { if (state == State.Created) { OnStart(); state = State.Started; } }
         internal void Resume() { Start(); if (state == State.Started) { OnResume(); state = State.Resumed; } }
         internal void Pause() { if (state == State.Resumed) { OnPause(); state = State.Started; } }
-        internal void Stop() { Pause(); if (state == State.Started) { OnStop(); state = State.Created; stopped = true; } }
+        internal void Stop() { Pause(); if (state == State.Started) { OnStop(); state = State.Created; } }
         internal void Destroy() { Stop(); if (state != State.Destroyed) { state = State.Destroyed; OnDestroy(); content?.DetachedFromWindow(); } }
         internal void DeliverResult(int requestCode, Result result, Intent data) => OnActivityResult(requestCode, result, data);
-        bool stopped;
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
-        protected virtual void OnRestart() { }
         protected virtual void OnResume() { }
         protected virtual void OnPause() { }
         protected virtual void OnStop() { }
@@ -157,7 +154,6 @@ namespace Android.App
         public bool IsShowing { get; private set; }
         internal string TitleText, MessageText;
         internal bool Cancelable = true;
-        public event EventHandler DismissEvent;
 
         public virtual void Show()
         {
@@ -168,9 +164,7 @@ namespace Android.App
 
         public void Dismiss()
         {
-            bool was = IsShowing;
             Hide();
-            if (was) DismissEvent?.Invoke(this, EventArgs.Empty);
         }
 
         public void Hide()
@@ -181,7 +175,6 @@ namespace Android.App
 
         public void Cancel() => Dismiss();
         public void SetCancelable(bool flag) => Cancelable = flag;
-        public void SetCanceledOnTouchOutside(bool flag) { }
         public virtual void SetTitle(string title) => TitleText = title;
         public virtual void SetMessage(string message) => MessageText = message;
 
@@ -234,29 +227,19 @@ namespace Android.App
             public Builder SetView(View view) { dialog.ContentView = view; return this; }
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.SetButton((int)DialogButtonType.Positive, text, handler); return this; }
             public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.SetButton((int)DialogButtonType.Negative, text, handler); return this; }
-            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.SetButton((int)DialogButtonType.Neutral, text, handler); return this; }
             public AlertDialog Create() => dialog;
             public AlertDialog Show() { dialog.Show(); return dialog; }
         }
     }
 
-    public enum DialogButtonType { Positive = -1, Negative = -2, Neutral = -3 }
+    public enum DialogButtonType { Positive = -1, Negative = -2 }
 
     public class ProgressDialog : AlertDialog
     {
         public ProgressDialog(Context context) : base(context) { }
         public ProgressDialog(Context context, int theme) : base(context) { }
         public void SetProgressStyle(ProgressDialogStyle style) { }
-        public bool Indeterminate { get; set; }
         internal override string Kind => "progress";
-        public static ProgressDialog Show(Context context, string title, string message)
-        {
-            var dialog = new ProgressDialog(context);
-            dialog.SetTitle(title);
-            dialog.SetMessage(message);
-            dialog.Show();
-            return dialog;
-        }
     }
 
     public class DatePickerDialog : AlertDialog

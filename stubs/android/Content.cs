@@ -20,15 +20,6 @@ namespace Android.OS
         public static void KillProcess(int pid) => Phone.End();
     }
 
-    public enum BuildVersionCodes { M = 23, N = 24, O = 26, P = 28 }
-
-    public static class Build
-    {
-        public static class VERSION
-        {
-            public static BuildVersionCodes SdkInt => BuildVersionCodes.P;
-        }
-    }
 }
 
 namespace Android.Net
@@ -41,15 +32,9 @@ namespace Android.Net
         public static Uri FromFile(Java.IO.File file) => new Uri("file://" + file.AbsolutePath);
         public string Scheme => text.Contains(':') ? text.Substring(0, text.IndexOf(':')) : null;
         public string Path => Scheme == "file" ? text.Substring(7) : new System.Uri(text).AbsolutePath;
-        public string LastPathSegment => text.Substring(text.LastIndexOf('/') + 1);
         public override string ToString() => text;
         public override bool Equals(object obj) => obj is Uri u && u.text == text;
         public override int GetHashCode() => text.GetHashCode();
-    }
-
-    public class ConnectivityManager : Java.Lang.Object
-    {
-        public const string ConnectivityAction = Phone.ConnectivityAction;
     }
 }
 
@@ -59,18 +44,14 @@ namespace Android.Content
     using Android.OS;
 
     [Flags]
-    public enum ActivityFlags { NewTask = 0x10000000, ClearTop = 0x04000000, ReorderToFront = 0x00020000, ClearTask = 0x00008000, NoHistory = 0x40000000 }
-
-    public enum FileCreationMode { Private = 0 }
+    public enum ActivityFlags { ReorderToFront = 0x00020000 }
 
     public class Intent : Java.Lang.Object
     {
         public const string ActionMain = "android.intent.action.MAIN";
         public const string ActionGetContent = "android.intent.action.GET_CONTENT";
         public const string ActionChooser = "android.intent.action.CHOOSER";
-        public const string ActionView = "android.intent.action.VIEW";
         public const string CategoryHome = "android.intent.category.HOME";
-        public const string CategoryOpenable = "android.intent.category.OPENABLE";
         public const string ExtraAllowMultiple = "android.intent.extra.ALLOW_MULTIPLE";
         public const string ExtraIntent = "android.intent.extra.INTENT";
         public const string ExtraTitle = "android.intent.extra.TITLE";
@@ -92,9 +73,7 @@ namespace Android.Content
         public Intent SetAction(string action) { Action = action; return this; }
         public Intent SetType(string type) { Type = type; return this; }
         public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
-        public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
         public Intent AddCategory(string category) { Categories.Add(category); return this; }
-        public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
 
         public Intent PutExtra(string name, string value) => Put(name, value);
         public Intent PutExtra(string name, bool value) => Put(name, value);
@@ -108,8 +87,6 @@ namespace Android.Content
         public string GetStringExtra(string name) => Get(name)?.ToString();
         public bool GetBooleanExtra(string name, bool defaultValue) => Get(name) is bool b ? b : defaultValue;
         public int GetIntExtra(string name, int defaultValue) => Get(name) is int i ? i : defaultValue;
-        public long GetLongExtra(string name, long defaultValue) => Get(name) is long l ? l : defaultValue;
-        public bool HasExtra(string name) => Extras.Values.ContainsKey(name);
 
         public ComponentName ResolveActivity(PM.PackageManager manager) =>
             ComponentType != null || Action == Android.Provider.MediaStore.ActionImageCapture ? new ComponentName(Action ?? ComponentType.FullName) : null;
@@ -278,11 +255,7 @@ namespace Android.Content
 
         public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) => Phone.Register(receiver, filter);
 
-        public virtual void UnregisterReceiver(BroadcastReceiver receiver) => Phone.Receivers.RemoveAll(r => r.receiver == receiver);
-
         public virtual void StartActivity(Intent intent) => Phone.StartActivity(this, intent, -1);
-
-        public virtual ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => SharedPreferences.Get(name);
 
         internal static ISharedPreferences DefaultPreferences => SharedPreferences.Get(Phone.Manifest["package"] + "_preferences");
 
@@ -290,7 +263,6 @@ namespace Android.Content
             Phone.Permissions.Contains(permission) ? PM.Permission.Granted : PM.Permission.Denied;
 
         public virtual Java.IO.File FilesDir => new Java.IO.File(Path.Combine(Phone.DataDir, "files"));
-        public virtual Java.IO.File CacheDir => new Java.IO.File(Path.Combine(Phone.DataDir, "cache"));
         public virtual Java.IO.File GetExternalFilesDir(string type) =>
             new Java.IO.File(type == null ? Path.Combine(Phone.DataDir, "external") : Path.Combine(Phone.DataDir, "external", type));
     }

@@ -12,8 +12,6 @@ namespace Android.Graphics
         public static Color ParseColor(string colorString) => new Color();
     }
 
-    public class Typeface : Java.Lang.Object { }
-    public enum TypefaceStyle { Normal = 0, Bold = 1 }
 
     public class Bitmap : Java.Lang.Object
     {

@@ -50,7 +50,7 @@ namespace Plugin.Connectivity
         public ConnectivityImplementation()
         {
             last = Phone.Connected;
-            Application.Context.RegisterReceiver(new Receiver(this), new IntentFilter(Android.Net.ConnectivityManager.ConnectivityAction));
+            Application.Context.RegisterReceiver(new Receiver(this), new IntentFilter(HostDevice.Phone.ConnectivityAction));
         }
 
         public bool IsConnected => Phone.Connected;

@@ -39,7 +39,6 @@ namespace Android.Views
         public ViewStates Visibility { get; set; }
         public virtual bool Enabled { get; set; } = true;
         public bool Selected { get; set; }
-        public bool Focusable { get; set; } = true;
         public Java.Lang.Object Tag { get; set; }
         public ViewGroup Parent { get; internal set; }
         public IBinder WindowToken => token;
@@ -67,7 +66,6 @@ namespace Android.Views
         public void SetBackgroundResource(int resid) { }
         public void SetPadding(int left, int top, int right, int bottom) { }
         public bool RequestFocus() { Focused = this; return true; }
-        public void ClearFocus() { if (Focused == this) Focused = null; }
 
         internal virtual void DetachedFromWindow() { }
 
@@ -80,22 +78,12 @@ namespace Android.Views
         readonly List<View> children = new List<View>();
         public ViewGroup(Context context) : base(context) { }
 
-        public int ChildCount => children.Count;
-        public View GetChildAt(int index) => children[index];
         public void AddView(View child) { child.Parent = this; children.Add(child); }
-        public void RemoveView(View child) { children.Remove(child); child.Parent = null; }
         public void RemoveAllViews() { foreach (var c in children) c.Parent = null; children.Clear(); }
 
         internal override IEnumerable<View> Children => children;
         internal override View Find(int id) => base.Find(id) ?? Children.Select(c => c.Find(id)).FirstOrDefault(v => v != null);
 
-        public class LayoutParams : Java.Lang.Object
-        {
-            public const int MatchParent = -1, WrapContent = -2;
-            public LayoutParams(int width, int height) { Width = width; Height = height; }
-            public int Width { get; set; }
-            public int Height { get; set; }
-        }
     }
 
     public class LayoutInflater : Java.Lang.Object
@@ -121,11 +109,9 @@ namespace Android.Views.InputMethods
     using Android.Views;
 
     public enum HideSoftInputFlags { None = 0, ImplicitOnly = 1, NotAlways = 2 }
-    public enum ShowFlags { Implicit = 1, Forced = 2 }
 
     public class InputMethodManager : Java.Lang.Object
     {
         public bool HideSoftInputFromWindow(IBinder windowToken, HideSoftInputFlags flags) => windowToken != null;
-        public void ShowSoftInput(View view, ShowFlags flags) { }
     }
 }

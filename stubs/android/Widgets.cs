@@ -53,22 +53,14 @@ namespace Android.Widget
             {
                 text = value ?? "";
                 TextChanged?.Invoke(this, new TextChangedEventArgs(text));
-                AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs());
             }
         }
 
         public string Hint { get; set; }
         public InputTypes InputType { get; set; }
-        public float TextSize { get; set; }
         public event EventHandler<TextChangedEventArgs> TextChanged;
-        public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
-        public void SetText(string value, BufferType type) => Text = value;
         public void SetTextColor(Android.Graphics.Color color) { }
         public void SetAllCaps(bool allCaps) { }
-        public void SetTypeface(Android.Graphics.Typeface tf, Android.Graphics.TypefaceStyle style) { }
-
-        public enum BufferType { Normal = 0 }
-        public class AfterTextChangedEventArgs : EventArgs { }
     }
 
     public class EditText : TextView { public EditText(Context context) : base(context) { } }
@@ -115,10 +107,6 @@ namespace Android.Widget
         internal Android.Graphics.Bitmap Bitmap;
         public void SetImageBitmap(Android.Graphics.Bitmap bm) => Bitmap = bm;
         public void SetImageResource(int resId) { }
-        public void SetImageURI(Android.Net.Uri uri) { }
-        public void SetScaleType(ScaleType scaleType) { }
-
-        public enum ScaleType { CenterCrop, FitCenter, FitXY }
     }
 
     public class ImageButton : ImageView { public ImageButton(Context context) : base(context) { } }
@@ -127,7 +115,6 @@ namespace Android.Widget
     {
         public DatePicker(Context context) : base(context) { }
         public long MinDate { get; set; }
-        public long MaxDate { get; set; }
     }
 
     public class TimePicker : FrameLayout { public TimePicker(Context context) : base(context) { } }
@@ -210,8 +197,6 @@ namespace Android.Widget
         {
             public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id) : base(parent, view, position, id) { }
         }
-
-        public class NothingSelectedEventArgs : EventArgs { }
     }
 
     public abstract class AdapterView<T> : AdapterView where T : class, IAdapter
@@ -341,8 +326,6 @@ namespace Android.Support.V7.Widget
             adapter?.Observers.Add(this);
         }
         public Adapter GetAdapter() => adapter;
-        public bool HasFixedSize { get; set; }
-        public void SetItemAnimator(object animator) { }
 
         internal void Changed() => dirty = true;
 
@@ -379,9 +362,6 @@ namespace Android.Support.V7.Widget
             void Changed() { foreach (var o in Observers) o.Changed(); }
             public void NotifyDataSetChanged() => Changed();
             public void NotifyItemRemoved(int position) => Changed();
-            public void NotifyItemInserted(int position) => Changed();
-            public void NotifyItemChanged(int position) => Changed();
-            public void NotifyItemRangeChanged(int positionStart, int itemCount) => Changed();
         }
 
         public abstract class ViewHolder : Java.Lang.Object
@@ -390,8 +370,6 @@ namespace Android.Support.V7.Widget
             protected ViewHolder(View itemView) { ItemView = itemView; }
             public View ItemView { get; }
             public int Position => position;
-            public int AdapterPosition => position;
-            public int LayoutPosition => position;
         }
 
         public abstract class LayoutManager : Java.Lang.Object { }
