@@ -278,8 +278,11 @@ namespace HostDevice
 
         static Dialog TopDialog => Phone.Dialogs.LastOrDefault(d => d.Owner == null || d.Owner == Phone.Top);
 
-        /// <summary>The visible views of the screen in order, each with the name it is printed under.</summary>
-        static List<(string name, View view)> Visible()
+        /// <summary>The activity's content, or nothing when no app screen is open.</summary>
+        static IEnumerable<View> Content => Phone.Top?.Content == null ? Enumerable.Empty<View>() : new[] { Phone.Top.Content };
+
+        /// <summary>The visible views under roots in order, each with the name it is printed under.</summary>
+        static List<(string name, View view)> Visible(IEnumerable<View> roots)
         {
             var views = new List<View>();
             void Walk(View v)
@@ -288,9 +291,7 @@ namespace HostDevice
                 views.Add(v);
                 foreach (var c in v.Children.ToList()) Walk(c);
             }
-            var dialog = TopDialog;
-            if (dialog != null) foreach (var v in dialog.Views) Walk(v);
-            else if (Phone.Top?.Content != null) Walk(Phone.Top.Content);
+            foreach (var root in roots) Walk(root);
             var counts = views.Where(v => v.Id != 0).GroupBy(v => Res.Name(v.Id)).ToDictionary(g => g.Key ?? "", g => g.Count());
             var seen = new Dictionary<string, int>();
             var result = new List<(string, View)>();
@@ -310,8 +311,10 @@ namespace HostDevice
 
         static View Find(string name)
         {
-            var hit = Visible().FirstOrDefault(v => v.name == name);
-            if (hit.view == null) hit = Visible().FirstOrDefault(v => v.name == null && v.view is Button b && b.Text == name);
+            // An open dialog is modal: only its own views can be reached.
+            var views = Visible(TopDialog?.Views ?? Content);
+            var hit = views.FirstOrDefault(v => v.name == name);
+            if (hit.view == null) hit = views.FirstOrDefault(v => v.name == null && v.view is Button b && b.Text == name);
             return hit.view ?? throw new DeviceError("no visible view " + name);
         }
 
@@ -329,23 +332,14 @@ namespace HostDevice
             else
             {
                 s.AppendLine("== " + top.Label + " ==");
-                var dialog = TopDialog;
-                var views = Visible();
-                if (dialog != null && Phone.Top.Content != null && !dialog.Views.Any())
-                {
-                    var behind = Phone.Dialogs.ToList();
-                    Phone.Dialogs.Clear();
-                    views = Visible();
-                    Phone.Dialogs.AddRange(behind);
-                }
-                foreach (var (name, view) in views) Describe(s, name, view);
+                foreach (var (name, view) in Visible(Content)) Describe(s, name, view);
                 foreach (var d in Phone.Dialogs.Where(d => d.Owner == null || d.Owner == top))
                 {
                     s.AppendLine("--- " + d.Kind + " ---");
                     if (!string.IsNullOrEmpty(d.TitleText)) s.AppendLine(OneLine("  title: " + d.TitleText));
                     if (!string.IsNullOrEmpty(d.MessageText)) s.AppendLine(OneLine("  message: " + d.MessageText));
                     if (d.ButtonTexts.Any()) s.AppendLine("  buttons: " + string.Join(" ", d.ButtonTexts.Select(b => "[" + b + "]")));
-                    if (d.Views.Any()) foreach (var (name, view) in Visible()) Describe(s, name, view);
+                    foreach (var (name, view) in Visible(d.Views)) Describe(s, name, view);
                 }
                 if (Phone.Chooser != null) s.AppendLine("--- image chooser open (pick FILE...) ---");
                 if (Phone.Camera != null) s.AppendLine("--- camera open (camera FILE) ---");
