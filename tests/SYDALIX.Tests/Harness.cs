@@ -100,6 +100,15 @@ sealed class Device : IDisposable
         return string.Join("\n", lines);
     }
 
+    /// <summary>Signs in from the Login screen and returns the screen after it.</summary>
+    public string LogIn(string password = "Passw0rd1", string user = "alice", string licence = "DEMO1")
+    {
+        Do("type usernameEt " + user);
+        Do("type passwordEt " + password);
+        Do("type customerlicspinnertv " + licence);
+        return Do("tap loginbuttonenabled");
+    }
+
     /// <summary>Types one command, as a user would, and returns the screen after it.</summary>
     public string Do(string command)
     {

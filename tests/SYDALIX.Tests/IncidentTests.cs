@@ -35,20 +35,23 @@ public class IncidentTests
     static Device LogIn(Server server, string dataDir = null)
     {
         var phone = new Device(server, dataDir);
-        phone.Do("type usernameEt alice");
-        phone.Do("type passwordEt Passw0rd1");
-        phone.Do("type customerlicspinnertv DEMO1");
-        phone.Do("tap loginbuttonenabled");
+        phone.LogIn();
         return phone;
     }
 
-    /// <summary>Date, time and a photo from the gallery through the image editor.</summary>
-    static void Fill(Device phone, string photo)
+    /// <summary>The date and time through their pickers.</summary>
+    static void DateAndTime(Device phone)
     {
         phone.Do("tap Dateinput");
         phone.Do("date 2026-04-02");
         phone.Do("tap displaytime");
         phone.Do("time 07:30");
+    }
+
+    /// <summary>Date, time and a photo from the gallery through the image editor.</summary>
+    static void Fill(Device phone, string photo)
+    {
+        DateAndTime(phone);
         phone.Do("tap galleryorlibrary");
         phone.Do("pick " + photo);
         phone.Do("tap OK");
@@ -156,10 +159,7 @@ public class IncidentTests
         using var server = new Server();
         using var phone = LogIn(server);
         phone.Do("item incidentlist 0");
-        phone.Do("tap Dateinput");
-        phone.Do("date 2026-03-14");
-        phone.Do("tap displaytime");
-        phone.Do("time 18:05");
+        DateAndTime(phone);
         Assert.Contains("message: You have not entered Description, People Involved. Do you want to proceed?", phone.Do("tap submitincidentdonebtn"));
         phone.Do("tap Cancel");
         Assert.Empty(Incidents(server));
@@ -178,10 +178,7 @@ public class IncidentTests
         using var server = new Server();
         using var phone = LogIn(server);
         phone.Do("item incidentlist 0");
-        phone.Do("tap Dateinput");
-        phone.Do("date 2026-03-14");
-        phone.Do("tap displaytime");
-        phone.Do("time 09:45");
+        DateAndTime(phone);
         phone.Do("tap galleryorlibrary");
         var photos = Enumerable.Range(1, 11).Select(i => Photo($"many{i}.jpg", 64, 48));
         Assert.Contains("toast: only 10 images allowed", phone.Do("pick " + string.Join(" ", photos)));
@@ -244,10 +241,7 @@ public class IncidentTests
         using (var first = LogIn(server)) dataDir = first.DataDir;
         using var phone = new Device(server, dataDir);
         phone.Do("net off");
-        phone.Do("type usernameEt alice");
-        phone.Do("type passwordEt Passw0rd1");
-        phone.Do("type customerlicspinnertv DEMO1");
-        Assert.Contains("== Home ==", phone.Do("tap loginbuttonenabled"));
+        Assert.Contains("== Home ==", phone.LogIn());
         phone.Do("item incidentlist 0");
         phone.Do("type descriptiontext First");
         Fill(phone, Photo("wide.jpg", 400, 100));

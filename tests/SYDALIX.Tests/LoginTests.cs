@@ -3,14 +3,6 @@ namespace SYDALIX.Tests;
 /// <summary>Jobs 1, 4, 5, 9 and 10: start, online and offline login, fingerprint login, logout.</summary>
 public class LoginTests
 {
-    static string LogIn(Device phone, string password = "Passw0rd1", string user = "alice", string licence = "DEMO1")
-    {
-        phone.Do("type usernameEt " + user);
-        phone.Do("type passwordEt " + password);
-        phone.Do("type customerlicspinnertv " + licence);
-        return phone.Do("tap loginbuttonenabled");
-    }
-
     [Fact]
     public void FirstStartShowsLoginWithDefaultTexts()
     {
@@ -27,7 +19,7 @@ public class LoginTests
     {
         using var server = new Server();
         using var phone = new Device(server);
-        Assert.Contains("errormessage TextView \"Invalid Username or Password\"", LogIn(phone, "Wrong0ne1"));
+        Assert.Contains("errormessage TextView \"Invalid Username or Password\"", phone.LogIn("Wrong0ne1"));
         phone.Do("type passwordEt Passw0rd1");
         phone.Do("tap rememberme");
         var home = phone.Do("tap loginbuttonenabled");
@@ -48,16 +40,16 @@ public class LoginTests
     {
         using var server = new Server();
         using var phone = new Device(server);
-        LogIn(phone);
+        phone.LogIn();
         phone.Do("tap logoutbtn");
         phone.Do("tap OK");
         phone.Do("net off");
         var sent = File.ReadAllLines(server.File("requests.log")).Length;
 
-        var refused = LogIn(phone, "Wrong0ne1");
+        var refused = phone.LogIn("Wrong0ne1");
         Assert.Contains("errormessage TextView \"Invalid Username or Password\"", refused);
         Assert.DoesNotContain("--- progress ---", refused);
-        var home = LogIn(phone);
+        var home = phone.LogIn();
         Assert.Contains("analytics hit: category=OfflineLogin action=Successful", home);
         Assert.Contains("label#2 TextView \"Near Miss\"", home);
         Assert.Equal(sent, File.ReadAllLines(server.File("requests.log")).Length);
@@ -68,7 +60,7 @@ public class LoginTests
     {
         using var server = new Server();
         using var phone = new Device(server);
-        LogIn(phone);
+        phone.LogIn();
         phone.Do("tap settingsbutton");
         Assert.Contains("toogleswitchbtn Switch [x]", phone.Do("tap toogleswitchbtn"));
         phone.Do("tap settingsbackbutton1");
@@ -87,7 +79,7 @@ public class LoginTests
     {
         using var server = new Server();
         using var phone = new Device(server);
-        LogIn(phone);
+        phone.LogIn();
         Assert.Contains("message: Are you sure you want to logout?", phone.Do("back"));
         var login = phone.Do("tap OK");
         Assert.Contains("== SYDALIX ==", login);

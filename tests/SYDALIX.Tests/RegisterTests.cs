@@ -42,10 +42,7 @@ public class RegisterTests
         var state = File.ReadAllText(server.File("state.json"));
         Assert.Matches("\"UserName\": \"bob\",[^}]*\"Password\": \"Secret123\",[^}]*\"TimezoneOffset\": \"Europe/London\"", state);
 
-        phone.Do("type usernameEt bob");
-        phone.Do("type passwordEt Secret123");
-        phone.Do("type customerlicspinnertv DEMO1");
-        phone.Do("tap loginbuttonenabled");
+        phone.LogIn("Secret123", "bob");
         Assert.Contains("mydefaultlocationselectionptr EditText \"Assembly Line\"", phone.Do("tap settingsbutton"));
     }
 

@@ -36,10 +36,7 @@ public class ServiceTests
         }
 
         using var phone = new Device(server, phoneData);
-        phone.Do("type usernameEt dave");
-        phone.Do("type passwordEt Passw0rd2");
-        phone.Do("type customerlicspinnertv ONPREM1");
-        var screen = phone.Do("tap loginbuttonenabled");
+        var screen = phone.LogIn("Passw0rd2", "dave", "ONPREM1");
         Assert.Contains("label#0 TextView \"Audit Finding\"", screen);
         var onPremiseLog = File.ReadAllText(onPremise.File("requests.log"));
         Assert.Contains("POST /loginuser 200", onPremiseLog);

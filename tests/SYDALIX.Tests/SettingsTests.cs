@@ -3,14 +3,6 @@ namespace SYDALIX.Tests;
 /// <summary>Job 8: Settings, reached from Home's settings button.</summary>
 public class SettingsTests
 {
-    static string Login(Device phone, string password = "Passw0rd1")
-    {
-        phone.Do("type usernameEt alice");
-        phone.Do("type passwordEt " + password);
-        phone.Do("type customerlicspinnertv DEMO1");
-        return phone.Do("tap loginbuttonenabled");
-    }
-
     static string ChangeTo(Device phone, string current, string password, string confirmation)
     {
         phone.Do("tap Settingschangepasswordbtn");
@@ -25,7 +17,7 @@ public class SettingsTests
     {
         using var server = new Server();
         using var phone = new Device(server);
-        Login(phone);
+        phone.LogIn();
         var settings = phone.Do("tap settingsbutton");
         Assert.Contains("SettingsEmailidlbl TextView \"alice\"", settings);
         Assert.Contains("tenantview TextView \"Demo Organisation\"", settings);
@@ -47,7 +39,7 @@ public class SettingsTests
         var phone = new Device(server);
         using (phone)
         {
-            Login(phone);
+            phone.LogIn();
             phone.Do("tap settingsbutton");
             Assert.Contains("message: Your password change was successful.", ChangeTo(phone, "Passw0rd1", "NewPass22", "NewPass22"));
             Assert.Contains("== Settings ==", phone.Do("tap OK"));
@@ -58,11 +50,11 @@ public class SettingsTests
             phone.Do("tap logoutbtn");
             phone.Do("tap OK");
             phone.Do("net off");
-            Assert.Contains("category=OfflineLogin action=Fail", Login(phone));
+            Assert.Contains("category=OfflineLogin action=Fail", phone.LogIn());
         }
         using var again = new Device(server, phone.DataDir);
-        Assert.Contains("errormessage TextView \"Invalid Username or Password\"", Login(again));
-        Assert.Contains("== Home ==", Login(again, "NewPass22"));
+        Assert.Contains("errormessage TextView \"Invalid Username or Password\"", again.LogIn());
+        Assert.Contains("== Home ==", again.LogIn("NewPass22"));
     }
 
     [Fact]
@@ -70,7 +62,7 @@ public class SettingsTests
     {
         using var server = new Server();
         using var phone = new Device(server);
-        Login(phone);
+        phone.LogIn();
         phone.Do("tap settingsbutton");
         var mismatch = ChangeTo(phone, "Passw0rd1", "NewPass22", "NewPass23");
         Assert.Contains("title: Warning", mismatch);
@@ -91,7 +83,7 @@ public class SettingsTests
     {
         using var server = new Server();
         using var phone = new Device(server);
-        Login(phone);
+        phone.LogIn();
         phone.Do("tap settingsbutton");
         var tree = phone.Do("tap mydefaultlocationselectionptr");
         Assert.Contains("locationlist ListView 6 items", tree);
