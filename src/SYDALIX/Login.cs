@@ -130,7 +130,6 @@ namespace SYDALIX
 
                 loginViewModel.GetRecentLoggedinUserLanguageStrings();
                 SessionManager.Instance.SessionDuration = TimeSpan.FromMinutes(20);
-                SessionManager.Instance.OnSessionExpired = HandleSessionExpired;
 
                 var preferenceManager = Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(this);
                 String usernameDefault = preferenceManager.GetString("UserName", "");
@@ -188,6 +187,12 @@ namespace SYDALIX
             SessionManager.Instance.ExtendSession();
         }
 
+        protected override void OnStop()
+        {
+            base.OnStop();
+            SessionManager.Instance.OnSessionExpired = null;
+        }
+
         public void HandleSessionExpired(object sender, EventArgs e)
         {
             Finish();
@@ -219,9 +224,14 @@ namespace SYDALIX
             }
         }
 
+        /// <summary>
+        /// Login's idle session counts only while Login is in front; the screens behind it keep
+        /// their own session time-out.
+        /// </summary>
         protected override void OnStart()
         {
             base.OnStart();
+            SessionManager.Instance.OnSessionExpired = HandleSessionExpired;
             CrossConnectivity.Current.ConnectivityChanged += (sender, e) =>
             {
                 var connected = e.IsConnected;

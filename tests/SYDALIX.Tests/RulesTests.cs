@@ -2,6 +2,7 @@ using Android.Widget;
 using SYDALIXShared;
 using SYDALIXShared.Models;
 using SYDALIXShared.Services;
+using SYDALIXShared.Sydalix_Startup;
 using Application = Android.App.Application;
 
 namespace SYDALIX.Tests;
@@ -66,5 +67,28 @@ public class RulesTests
             return new[] { Label("MobileApp:Location"), Label("MobileApp:Date:and:Time"), Label("MobileApp:People:Involved"), Label("MobileApp:No:Such:Key") };
         });
         Assert.Equal(new[] { "Location of Injury", "Date and Time of Injury", "People Involved", "as laid out" }, labels);
+    }
+
+    /// <summary>
+    /// Login's idle session closes Login (and so the app) only while Login is in front: a screen
+    /// opened over it keeps its own time-out.
+    /// </summary>
+    [Fact]
+    public void LoginSessionDoesNotEndTheAppFromBehindAnotherScreen()
+    {
+        var session = SessionManager.Instance;
+        var duration = session.SessionDuration;
+        try
+        {
+            session.SessionDuration = TimeSpan.FromMilliseconds(200);
+            Assert.Contains("== ForgotPassword ==", HostDevice.Shell.Execute("tap forgotpassword"));
+            Thread.Sleep(500);
+            Assert.Contains("== ForgotPassword ==", HostDevice.Shell.Screen());
+            Assert.Contains("== SYDALIX ==", HostDevice.Shell.Execute("back"));
+        }
+        finally
+        {
+            session.SessionDuration = duration;
+        }
     }
 }
