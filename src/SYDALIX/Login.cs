@@ -225,8 +225,8 @@ namespace SYDALIX
         }
 
         /// <summary>
-        /// Login's idle session counts only while Login is in front; the screens behind it keep
-        /// their own session time-out.
+        /// Login's idle session counts only while Login is in front; the screens opened over it
+        /// keep their own session time-out.
         /// </summary>
         protected override void OnStart()
         {
