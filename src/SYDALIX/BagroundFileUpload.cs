@@ -103,9 +103,9 @@ namespace SYDALIX
         }
 
         /// <summary>
-        /// Sends each stored incident in turn. When the server answers OK, it uploads media for the
-        /// pending files and then deletes the local row. A token is fetched once per call and
-        /// reused for every incident.
+        /// Sends each stored incident in turn. When the server answers OK, it records the server id,
+        /// uploads media for the pending files and then deletes the local row. A token is fetched
+        /// once per call and reused for every incident.
         /// </summary>
         public async Task IncidentUpload()
         {
@@ -116,13 +116,13 @@ namespace SYDALIX
                 session = InitBackgroundSession();
             }
 
-            // GetAccessToken returns an empty string, never null, when no token can be obtained.
-            // So the null checks below pass until accessToken is cleared later in this method.
+            // GetAccessToken returns an empty string, never null, when no token can be obtained,
+            // and then nothing is sent.
             string accessToken = GetAccessToken();
 
             var incidents = submitIncident.GetIncidents();
             if (incidents != null && incidents.Any()
-                && accessToken != null)
+                && !string.IsNullOrEmpty(accessToken))
             {
                 for (int i = 0; i < incidents.Count; i++)
                 {
@@ -135,6 +135,7 @@ namespace SYDALIX
                     // as success.
                     if (response.ResultType.ToUpper() == "OK")
                     {
+                        submitIncident.UpdateIncident(incidents[i].ID, response.IncidentDetails.Id);
                         for (int j = 0; j < incidents.Count; j++)
                         {
                             var incidentid = incidentFile.UpdateIncidentFile(incidents[i].ID);
@@ -147,27 +148,22 @@ namespace SYDALIX
 
                                     if (incident != null && incident.Any())
                                     {
-                                        // Only the first half of the failed incidents is handled,
-                                        // rounded down. For example, 5 failed incidents gives 2,
-                                        // and 1 failed incident gives 0, so nothing runs.
-                                        int m1 = incident.Count / 2;
+                                        int m1 = incident.Count;
                                         for (int m2 = 0; m2 < m1; m2++)
                                         {
                                             var incidentfile = incidentFile.GetPendingIncidentFiles(incident[m2].ID);
                                             if (incidentfile != null && incidentfile.Count > 0
                                                 && incidentfile.Any() && accessToken != null)
                                             {
-                                                // Uploads the first half of the pending files,
-                                                // rounded down. For example, 5 files gives 2
-                                                // uploads. Every upload is attached to the server id
-                                                // of the incident that was just submitted.
-                                                for (int n = 0; n < incidentfile.Count / 2; n++)
+                                                // Every pending file is attached to the server id
+                                                // recorded for its own incident.
+                                                for (int n = 0; n < incidentfile.Count; n++)
                                                 {
-                                                    var id = response.IncidentDetails.Id;
+                                                    var id = incident[m2].EntropyIncidentId;
                                                     await submitIncidenceMediaViewModel.UploadMediaOffline(id, incident[m2].UserName, incident[m2].CustomerLicenseId, "Bearer " + accessToken, incidentfile[n]);
                                                 }
 
-                                                string query = string.Format("delete  from Incident where ID= '" + incidents[m2].ID + "'");
+                                                string query = string.Format("delete  from Incident where ID= '" + incident[m2].ID + "'");
                                                 var queryresponse = sQLiteHelper.QueryDatabase<SubmitIncident>(query);
                                                 Console.WriteLine(queryresponse);
                                                 // Clearing the token stops media uploads in every
@@ -188,9 +184,10 @@ namespace SYDALIX
                         }
                     }
 
-                    // The local row is deleted only while the token is still set. Once a media
-                    // batch has run, later rows stay in the database for the next run.
-                    if (accessToken != null)
+                    // The local row is deleted only when the server took the incident and the token
+                    // is still set. Once a media batch has run, later rows stay in the database for
+                    // the next run.
+                    if (accessToken != null && response.ResultType.ToUpper() == "OK")
                     {
                         string query = string.Format("delete  from Incident where ID= '" + incidents[i].ID + "'");
                         var queryresponse = sQLiteHelper.QueryDatabase<SubmitIncident>(query);
@@ -204,12 +201,11 @@ namespace SYDALIX
         {
             try
             {
-                using (var httpClient = new HttpClient())
-                {
-                    httpClient.Timeout = TimeSpan.FromSeconds(1120);
-                    httpClient.MaxResponseContentBufferSize = 100;
-                    return httpClient;
-                }
+                // The client outlives this method: it is the session kept for later requests.
+                var httpClient = new HttpClient();
+                httpClient.Timeout = TimeSpan.FromSeconds(1120);
+                httpClient.MaxResponseContentBufferSize = 100;
+                return httpClient;
             }
             catch (Exception ex)
             {
@@ -219,8 +215,8 @@ namespace SYDALIX
 
         /// <summary>
         /// Posts one incident as JSON. The license id, the bearer token and the local row id are
-        /// sent as headers. The URL is built from the license id currently held in Constants, not
-        /// from the customerLicenseId argument.
+        /// sent as headers. The URL is built from the customerLicenseId argument, so an incident
+        /// goes to its own licence's server.
         /// </summary>
         public IncidentResponseModel SubmitIncident(string accessToken, string customerLicenseId, SubmitIncidentViewModel submitIncidentViewModel, int id)
         {
@@ -228,7 +224,7 @@ namespace SYDALIX
             var data = JsonConvert.SerializeObject(submitIncidentViewModel);
             var param = new RequestParams
             {
-                Url = Utilities.GetMSABaseURL(Constants.CustomerLicenseId) + "submitincident",
+                Url = Utilities.GetMSABaseURL(customerLicenseId) + "submitincident",
                 AdditionalHeaders = additionalHeaders,
                 Method = eHttpMethod.POST,
                 PostData = submitIncidentViewModel,

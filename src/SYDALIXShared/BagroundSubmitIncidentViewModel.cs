@@ -4,6 +4,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using SYDALIX;
 using Android.Content;
 
@@ -27,10 +28,10 @@ namespace SYDALIXShared
         ResponseModel responseModel;
 
         /// <summary>
-        /// async void means callers cannot await this or catch its exceptions. A failure on any
-        /// incident ends the whole run.
+        /// A failure on any incident ends the whole run; it stays in the returned task instead of
+        /// ending the app, and the queue is tried again on the next reconnect.
         /// </summary>
-        public  async void BagroundSubmitIncidentWithFiles()
+        public  async Task BagroundSubmitIncidentWithFiles()
         {
             var incidentId = 0;
 
@@ -38,12 +39,12 @@ namespace SYDALIXShared
 
             if (incidents != null && incidents.Any())
             {
-                // One token is fetched for the whole batch. It comes from the oldest incident's
-                // user, so every incident is sent with that user's credentials.
-                var accessToken = GetAccessToken();
-                if (accessToken != null)
+                for (int i = 0; i < incidents.Count; i++)
                 {
-                    for (int i = 0; i < incidents.Count; i++)
+                    // Each incident is sent with a token of its own user and licence; one whose
+                    // user cannot sign in stays queued.
+                    var accessToken = GetAccessToken(incidents[i]);
+                    if (!string.IsNullOrEmpty(accessToken))
                     {
                         var submitIncidentViewModel = JsonConvert.DeserializeObject<SubmitIncidentViewModel>(incidents[i].IncidentData);
 
@@ -107,11 +108,12 @@ namespace SYDALIXShared
         }
 
         /// <summary>
-        /// Returns the cached token while it is unexpired. Otherwise it signs in again with the
-        /// oldest incident's saved password and caches the new response. It returns empty text when
-        /// no login is possible.
+        /// Returns the cached token while it is unexpired and belongs to the incident's user and
+        /// licence. Otherwise it signs in again with that user's saved password and caches the new
+        /// response; a refused sign-in, which has no token or expiry, is not cached. It returns
+        /// empty text when no login is possible.
         /// </summary>
-        private string GetAccessToken()
+        private string GetAccessToken(SubmitIncident topIncident)
         {
             var isTokenValid = false;
             var accessToken = string.Empty;
@@ -125,14 +127,12 @@ namespace SYDALIXShared
                 {
                     // Expiry is compared in UTC so the device time zone does not change the
                     // result.
-                    isTokenValid |= DateTimeOffset.Parse(tokenResponse.expires).UtcDateTime > DateTime.UtcNow;
+                    isTokenValid |= DateTimeOffset.Parse(tokenResponse.expires).UtcDateTime > DateTime.UtcNow
+                        && string.Equals(tokenResponse.username, topIncident.UserName, StringComparison.OrdinalIgnoreCase)
+                        && tokenResponse.customerLicenseId == topIncident.CustomerLicenseId;
 
                     if (isTokenValid == false)
                     {
-                        var topIncident = submitIncident.GetTopIncident();
-                        
-                        // GetTopIncident never returns null, so with an empty table the lookup
-                        // runs with a null user name.
                         if (topIncident != null)
                         {
 
@@ -149,8 +149,9 @@ namespace SYDALIXShared
                                 };
 
                                 accessTokenResponseModel = accessTokenViewModel.FetchAccessToken(accessTokenViewModel);
-                                if (accessTokenResponseModel != null)
+                                if (accessTokenResponseModel != null && accessTokenResponseModel.access_token != null)
                                 {
+                                    accessTokenResponseModel.customerLicenseId = topIncident.CustomerLicenseId;
                                     common.AddStringToUserDefaults(JsonConvert.SerializeObject(accessTokenResponseModel), "BGAccessTokenResponseModel");
                                     accessToken = accessTokenResponseModel.access_token;
                                 }
@@ -167,7 +168,6 @@ namespace SYDALIXShared
             }
             else
             {
-                var topIncident = submitIncident.GetTopIncident();
                 if (topIncident != null)
                 {
                     
@@ -184,8 +184,9 @@ namespace SYDALIXShared
                         };
 
                         accessTokenResponseModel = accessTokenViewModel.FetchAccessToken(accessTokenViewModel);
-                        if (accessTokenResponseModel != null)
+                        if (accessTokenResponseModel != null && accessTokenResponseModel.access_token != null)
                         {
+                            accessTokenResponseModel.customerLicenseId = topIncident.CustomerLicenseId;
                             common.AddStringToUserDefaults(JsonConvert.SerializeObject(accessTokenResponseModel), "BGAccessTokenResponseModel");
                             accessToken = accessTokenResponseModel.access_token;
                         }

@@ -29,7 +29,7 @@ namespace SYDALIXShared
                 };
                 LanguageStringsResponseModel langResponseModel = RequestHelper.GetResponse<LanguageStringsResponseModel>(new RequestParams
                 {
-                    Url = Utilities.GetMSABaseURL(Constants.CustomerLicenseId) + string.Format("language?username={0}", Constants.UserName),
+                    Url = Utilities.GetMSABaseURL(Constants.CustomerLicenseId) + string.Format("language?username={0}", Uri.EscapeDataString(Constants.UserName)),
                     AdditionalHeaders = headers,
                     Method = eHttpMethod.GET,
                     ContentType = eContentType.JSON

@@ -17,7 +17,8 @@ namespace SYDALIXShared
         public List<ImageData> Images { get; set; }
 
         /// <summary>
-        /// Only Images[0] is sent, so callers must set Images to a non-empty list first.
+        /// Only Images[0] is sent, so callers must set Images to a non-empty list first. The file
+        /// goes to the server of the CustomerLicenseId passed in.
         /// </summary>
         public async Task<ResponseModel> UploadMedia(int incidentId, string UserName,string CustomerLicenseId, string AccessToken)
         {
@@ -45,7 +46,7 @@ namespace SYDALIXShared
 
                         try
                         {
-                            response = await client.PostAsync(Utilities.GetMSABaseURL(Constants.CustomerLicenseId) + "submitincident/" + incidentId + "/file", content);
+                            response = await client.PostAsync(Utilities.GetMSABaseURL(CustomerLicenseId) + "submitincident/" + incidentId + "/file", content);
                             string rContent = await response.Content.ReadAsStringAsync();
                             // The response body is parsed whatever the HTTP status, so error
                             // details come only from the JSON.
@@ -90,7 +91,7 @@ namespace SYDALIXShared
 
                         try
                         {
-                            response = await client.PostAsync(Utilities.GetMSABaseURL(Constants.CustomerLicenseId) + "submitincident/" + incidentId + "/file", content);
+                            response = await client.PostAsync(Utilities.GetMSABaseURL(CustomerLicenseId) + "submitincident/" + incidentId + "/file", content);
                             string rContent = await response.Content.ReadAsStringAsync();
                             responseObj = JsonConvert.DeserializeObject<ResponseModel>(rContent.ToString());
 

@@ -40,7 +40,7 @@ namespace SYDALIXShared
                 // default host when one is set.
                 LocationResponseModel sessionModel = RequestHelper.GetResponse<LocationResponseModel>(new RequestParams()
                 {
-                    Url = Utilities.GetMSABaseURL(Constants.CustomerLicenseId) + "Locations?username=" + username,
+                    Url = Utilities.GetMSABaseURL(Constants.CustomerLicenseId) + "Locations?username=" + Uri.EscapeDataString(username),
                     AdditionalHeaders = headers,
                     Method = eHttpMethod.GET,
                     ContentType = eContentType.JSON
@@ -68,7 +68,7 @@ namespace SYDALIXShared
                 };
                 IncidentResponseModel sessionModel = RequestHelper.GetResponse<IncidentResponseModel>(new RequestParams()
                 {
-                    Url = Utilities.GetMSABaseURL(Constants.CustomerLicenseId) + "submitincident",
+                    Url = Utilities.GetMSABaseURL(customerLicenseId) + "submitincident",
                     AdditionalHeaders = headers,
                     Method = eHttpMethod.POST,
                     PostData = this,
@@ -98,7 +98,7 @@ namespace SYDALIXShared
                 };
                 IncidentResponseModel sessionModel = RequestHelper.GetResponse<IncidentResponseModel>(new RequestParams()
                 {
-                    Url = Utilities.GetMSABaseURL(Constants.CustomerLicenseId) + "submitincident",
+                    Url = Utilities.GetMSABaseURL(customerLicenseId) + "submitincident",
                     AdditionalHeaders = headers,
                     Method = eHttpMethod.POST,
                     PostData = this,

@@ -37,9 +37,9 @@ namespace SYDALIXShared.Models
 					{ "customerlicenseid", accessTokenViewModel.customerLicenseId }
 				};
 
-				// The URL is chosen by Constants.CustomerLicenseId, not by the licence id in the
-				// argument.
-				string baseURL = Utilities.GetMSABaseURL(Constants.CustomerLicenseId);
+				// The URL is chosen by the licence id in the argument, so a background sign-in
+				// reaches that licence's server.
+				string baseURL = Utilities.GetMSABaseURL(accessTokenViewModel.customerLicenseId);
 
 
 				AccessTokenResponseModel LoginResponseModel = RequestHelper.GetResponse<AccessTokenResponseModel>(new RequestParams

@@ -78,7 +78,7 @@ namespace SYDALIXShared.Services
                                             {
                                                 // Only an exact Dictionary<string, string> is sent
                                                 // as a form. Any other type leaves the request with
-                                                // no body.
+                                                // no body; missing post data throws to the caller.
                                                 if (ReqParams.PostData.GetType().Equals(typeof(System.Collections.Generic.Dictionary<string, string>)))
                                                 {
                                                     System.Collections.Generic.Dictionary<string, string> pdict = ReqParams.PostData as System.Collections.Generic.Dictionary<string, string>;
@@ -89,7 +89,7 @@ namespace SYDALIXShared.Services
                                             catch (Exception ex)
                                             {
                                                 String m = ex.Message;
-
+                                                throw;
                                             }
                                             break;
                                         }

@@ -26,7 +26,7 @@ namespace SYDALIXShared.ViewModel
                 };
                 HomeIncidenceResponseModel sessionModel = RequestHelper.GetResponse<HomeIncidenceResponseModel>(new RequestParams
                 {
-                    Url = Utilities.GetMSABaseURL(Constants.CustomerLicenseId) + string.Format("eventtypes?username={0}", Constants.UserName),
+                    Url = Utilities.GetMSABaseURL(Constants.CustomerLicenseId) + string.Format("eventtypes?username={0}", Uri.EscapeDataString(Constants.UserName)),
                     AdditionalHeaders = headers,
                     Method = eHttpMethod.GET,
                     ContentType = eContentType.JSON
