@@ -23,7 +23,7 @@ namespace SYDALIXShared
         {
             string mime = string.Empty;
 
-            if (extension.Equals("jpeg", System.StringComparison.OrdinalIgnoreCase))
+            if (extension.Equals("jpeg", System.StringComparison.OrdinalIgnoreCase) || extension.Equals("jpg", System.StringComparison.OrdinalIgnoreCase))
             {
                 mime = "image/jpeg";
             }

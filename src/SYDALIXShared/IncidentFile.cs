@@ -178,8 +178,8 @@ namespace SYDALIXShared
             }
         }
         /// <summary>
-        /// The argument is a position in the full table, not an id; the incident at that position
-        /// gives the IncidentID. A position past the end throws.
+        /// The argument is the incident's ID. Files count here once UpdateIncidentFile has marked
+        /// them IsUploaded=1 for the upload that is about to send them.
         /// </summary>
         public List<IncidentFile> GetPendingIncidentFiles(int id)
         {
@@ -190,10 +190,7 @@ namespace SYDALIXShared
 
                 if (sQLiteHelper.TableExists<IncidentFile>(nameof(IncidentFile)))
                 {
-                    string query1 = string.Format("Select * from IncidentFile");
-                    var list = sQLiteHelper.QueryDatabase<IncidentFile>(query1);
-
-                    string query = string.Format("Select ID, Stream,Name,Mime,Extension from IncidentFile where IncidentID='{0}' and IsUploaded=1 ", list[id].IncidentID);
+                    string query = string.Format("Select ID, Stream,Name,Mime,Extension from IncidentFile where IncidentID='{0}' and IsUploaded=1 ", id);
                     var records = sQLiteHelper.QueryDatabase<IncidentFile>(query);
                     if (records != null && records.Count > 0)
                     {

@@ -6,10 +6,9 @@ namespace SYDALIXShared
    public  class LocationsDetailAPI
     {
         /// <summary>
-        /// Read-only with no initializer or constructor, so this stays null unless a deserializer
-        /// fills it.
+        /// Set by the deserializer from the response's nested locations.
         /// </summary>
-        public IList<LocationsDetailAPI> SubLocations { get; }
+        public IList<LocationsDetailAPI> SubLocations { get; set; }
         public int ParentId { get; set; }
         public string Type { get; set; }
         public int Id { get; set; }

@@ -93,15 +93,15 @@ namespace SYDALIXShared
         }
 
         /// <summary>
-        /// The update has no WHERE clause, so every row gets these values.
+        /// Sets the domain of the given licence's row; other licences keep theirs.
         /// </summary>
         public bool UpdateOnPremise(OnPremiseMSA onPremise)
         {
             try
             {
                 sQLiteHelper = SYDALIXShared.SQLiteHelper.getObject;
-                string query = "update OnPremiseMSA set CustomerLicenseId=?,OnPremiseMSADomain=?";
-                return sQLiteHelper.UpdateDataByQuery<OnPremiseMSA>(query, onPremise.CustomerLicenseId, onPremise.OnPremiseMSADomain);
+                string query = "update OnPremiseMSA set OnPremiseMSADomain=? where CustomerLicenseId=?";
+                return sQLiteHelper.UpdateDataByQuery<OnPremiseMSA>(query, onPremise.OnPremiseMSADomain, onPremise.CustomerLicenseId);
             }
             catch (Exception ex)
             {

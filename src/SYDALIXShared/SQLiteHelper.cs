@@ -64,7 +64,8 @@ namespace SYDALIXShared
         /// <param name="tobject"></param>
         public int InsertandGetID<T>(T tobject)
         {
-            return db.Insert(tobject);
+            db.Insert(tobject);
+            return (int)SQLite3.LastInsertRowid(db.Handle);
         }
 
         #endregion
@@ -210,12 +211,13 @@ namespace SYDALIXShared
         #endregion
 
         /// <summary>
-        /// Closes the shared connection while the instance stays cached, so later calls through
-        /// getObject use a closed connection.
+        /// Closes the shared connection and drops the cached instance, so the next call through
+        /// getObject opens the database again.
         /// </summary>
         public void closedb()
         {
             db.Close();
+            sqliteHelper = null;
         }
 
 

@@ -197,7 +197,8 @@ namespace SYDALIXShared
                 sQLiteHelper = SQLiteHelper.getObject;
                 if (sQLiteHelper.TableExists<SubmitIncident>("Incident"))
                 {
-                    string query = string.Format("select * from Incident inc inner join IncidentFile incf on inc.ID=incf.IncidentID  where incf.IsUploaded=1 ");
+                    // Only the incident's own columns, once per incident, whatever number of files it has.
+                    string query = string.Format("select distinct inc.* from Incident inc inner join IncidentFile incf on inc.ID=incf.IncidentID  where incf.IsUploaded=1 ");
                     List<SubmitIncident> users = sQLiteHelper.QueryDatabase<SubmitIncident>(query);
 
                     if (users != null && users.Count > 0)

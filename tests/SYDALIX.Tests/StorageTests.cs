@@ -67,4 +67,44 @@ public class StorageTests
         Assert.Empty(files.QueryData(702));
         Assert.Equal(2, files.QueryData(701).Count);
     }
+
+    /// <summary>
+    /// The upload of queued incidents finds each incident once with its own ID, and the files
+    /// marked for sending under that incident, wherever its ID falls in the file table.
+    /// </summary>
+    [Fact]
+    public void MarkedFilesAreFoundUnderTheirOwnIncident()
+    {
+        var files = new IncidentFile();
+        void Add(int incident, bool marked) =>
+            files.InsertData(new IncidentFile { IncidentID = incident, Name = "photo.Jpeg", Stream = new byte[] { 1 }, IsUploaded = marked });
+        Add(999, false);
+        Add(999, false);
+        var incidents = new SubmitIncident();
+        int id = incidents.InsertData(new SubmitIncident { UserName = "erin", CustomerLicenseId = "DEMO1", IncidentData = "{}" });
+        Add(id, true);
+        Add(id, true);
+        Add(id, false);
+
+        Assert.Equal(id, Assert.Single(incidents.GetFailedIncidents(), i => i.UserName == "erin").ID);
+        Assert.Equal(2, files.GetPendingIncidentFiles(id).Count);
+    }
+
+    /// <summary>
+    /// Each licence keeps its own on-premise server: inserting gives each row its own ID, and
+    /// changing one licence's domain leaves the others, also after the database was closed.
+    /// </summary>
+    [Fact]
+    public void OnPremiseDomainChangesOnlyForItsLicence()
+    {
+        var settings = new AdvancedSettingsViewModel();
+        int first = settings.InsertOnPremise(new OnPremiseMSA { CustomerLicenseId = "SITE1", OnPremiseMSADomain = "http://site1.test/msa/" });
+        int second = settings.InsertOnPremise(new OnPremiseMSA { CustomerLicenseId = "SITE2", OnPremiseMSADomain = "http://site2.test/msa/" });
+        Assert.Equal(first + 1, second);
+        Assert.True(settings.UpdateOnPremise(new OnPremiseMSA { CustomerLicenseId = "SITE2", OnPremiseMSADomain = "http://site2.test/new/msa/" }));
+
+        SQLiteHelper.getObject.closedb();
+        Assert.Equal("http://site1.test/msa/", Utilities.GetMSABaseURL("SITE1"));
+        Assert.Equal("http://site2.test/new/msa/", Utilities.GetMSABaseURL("SITE2"));
+    }
 }
