@@ -112,7 +112,7 @@ namespace SYDALIX
             {
                 SQLiteHelper.sqliteHelper.closedb();
                 SQLiteHelper.sqliteHelper = null;
-                OnDestroy();
+                Finish();
                 var loopOutIntent = new Intent(this, typeof(Login));
                 StartActivity(loopOutIntent);
             }

@@ -57,13 +57,16 @@ namespace SYDALIX
             Syncfusion.SfImageEditor.Android.HeaderToolbarItem headerItem = new Syncfusion.SfImageEditor.Android.HeaderToolbarItem();
 
 
-            // Each selection of the "Save" header item adds another ImageSaving handler, so
-            // repeated saves fire the handler more than once.
+            // Each selection of the "Save" header item attaches the ImageSaving handler once, so
+            // repeated saves fire it once each.
             editor.ToolbarSettings.ToolbarItemSelected += delegate (object sender, Syncfusion.SfImageEditor.Android.ToolbarItemSelectedEventArgs e)
               {
                   if (e.ToolbarItem is Syncfusion.SfImageEditor.Android.HeaderToolbarItem
                   && (e.ToolbarItem as Syncfusion.SfImageEditor.Android.HeaderToolbarItem).Text == "Save")
+                  {
+                      editor.ImageSaving -= Editor_ImageSaving;
                       editor.ImageSaving += Editor_ImageSaving;
+                  }
               };
         }
 

@@ -216,7 +216,7 @@ namespace SYDALIX
                  // Sets the passwordChanged flag before this screen is closed, so other screens
                  // can read it.
                  common.AddBooltoUserDefaults1("passwordChanged", true);
-                 OnDestroy();
+                 Finish();
                  OnBackButtonPressed();
              });
             alert.Show();

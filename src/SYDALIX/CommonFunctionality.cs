@@ -86,9 +86,8 @@ namespace SYDALIX
 
         public string GetStringFromUserDefaults(string key)
         {
-            mSharedPreferencesEditor.PutString(PREFERENCE_ACCESS_KEY, key);
-            mSharedPreferencesEditor.Commit();
-            return mSharedPreferencesEditor.ToString();
+            // Returns empty text when the key has never been stored.
+            return mSharedPreferences.GetString(key, string.Empty);
         }
 
         public string GetStringFromSharedPreference(string key)

@@ -216,6 +216,7 @@ namespace SYDALIX
             catch (Exception ex)
             {
                  string Exception = ex.Message;
+                 pd?.Dismiss();
             }
     }
 
@@ -224,7 +225,7 @@ namespace SYDALIX
             AlertDialog.Builder alert = new AlertDialog.Builder(this);
             AlertDialog finalalert = alert.Create();
             finalalert.SetTitle("Title");
-            finalalert.SetMessage(uIStyles.AddLangStringsMessage("MobileApp:OK"));
+            finalalert.SetMessage(message);
             finalalert.SetButton("OK", ((c, ev) =>
             {
                 Logout();

@@ -54,13 +54,11 @@ namespace SYDALIX
             return displayValue;
         }
 
+        /// <summary>
+        /// Only draws the row: the event type the user picked is set by GetItem on the click.
+        /// </summary>
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
-            selectedEventType = new EventTypes
-            {
-                Key = tabledata[position].Key,
-                Name = tabledata[position].Name
-            };  
             EventTypes item = tabledata[position];
             string data = item.Name;
             View view = convertView ;

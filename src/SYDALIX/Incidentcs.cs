@@ -687,9 +687,9 @@ namespace SYDALIX
 
                                 if (mBitmap != null)
                                 {
-                                    // The check is <= 10, so an eleventh image can still be added.
-                                    // The toast below then fires once the count is above 10.
-                                    if (ImagesList.Count <= 10)
+                                    // At most 10 images are kept; the toast below fires once the
+                                    // limit is reached.
+                                    if (ImagesList.Count < 10)
                                     {
                                         ImagesList.Add(mBitmap);
                                         addtodata_array(mBitmap);
@@ -702,7 +702,7 @@ namespace SYDALIX
                                 mRecycleView.SetLayoutManager(mLayoutManager);
                                 gallerypicAdapter = new PhotoAlbumAdapter(ImagesList, EnableImagePlaceholder);
                                 mRecycleView.SetAdapter(gallerypicAdapter);
-                                if (ImagesList.Count > 10)
+                                if (ImagesList.Count >= 10)
                                 {
                                     Toast.MakeText(this, "only 10 images allowed", ToastLength.Short).Show();
                                 }
@@ -774,7 +774,7 @@ namespace SYDALIX
             string path = null;
 
             string selection = MediaStore.Images.Media.InterfaceConsts.Id + " =? ";
-            using (var cursor = ManagedQuery(MediaStore.Images.Media.ExternalContentUri, null, selection, new string[] { doc_id }, null))
+            using (var cursor = ContentResolver.Query(MediaStore.Images.Media.ExternalContentUri, null, selection, new string[] { doc_id }, null))
             {
                 if (cursor == null) return path;
                 var columnIndex = cursor.GetColumnIndexOrThrow(MediaStore.Images.Media.InterfaceConsts.Data);
@@ -804,7 +804,8 @@ namespace SYDALIX
             if (stream != null)
             {
                 bitmapedited = decodeBitmapFromStream(stream, 1000, 700);
-                if (ImagesList.Count <= 10)
+                // A new image is added only below 10; an edit replaces one already there.
+                if (ImagesList.Count < 10 || !isEditNewImage)
                 {
                     if (isEditNewImage)
                     {
@@ -828,7 +829,7 @@ namespace SYDALIX
                         ImagesList.Insert(position, bitmapedited);
                     }
                 }
-                else if (ImagesList.Count > 10)
+                else
                 {
                     Toast.MakeText(this, "only 10 images allowed", ToastLength.Short).Show();
                 }
@@ -971,9 +972,8 @@ namespace SYDALIX
 
         public void filesave(Bitmap bitmap)
         {
-            // The file name is appended without a separator, so the file lands beside the Pictures
-            // directory and is overwritten on every call.
-            string dir_path = GetExternalFilesDir(Android.OS.Environment.DirectoryPictures).Path + "img.jpeg";
+            // Each photo gets a file of its own in the Pictures directory.
+            string dir_path = Java.IO.File.CreateTempFile("IMG_", ".jpeg", GetExternalFilesDir(Android.OS.Environment.DirectoryPictures)).AbsolutePath;
             using (System.IO.FileStream filestream = new System.IO.FileStream(dir_path, System.IO.FileMode.Create))
             {
                 bitmap.Compress(Bitmap.CompressFormat.Jpeg, 100, filestream);
@@ -1117,6 +1117,7 @@ namespace SYDALIX
                     builder.SetMessage(message);
                     builder.SetPositiveButton(uIStyles.AddLangStringsMessage("MobileApp:Yes"), (senderAlert, args) =>
                     {
+                        pd.Dismiss();
                         pd = new Android.App.ProgressDialog(this, Resource.Style.StatusBarTheme);
                         pd.Window.SetBackgroundDrawable(new ColorDrawable(Color.Transparent));
                         pd.SetCancelable(false);
@@ -1229,6 +1230,7 @@ namespace SYDALIX
                 {
                     if (photoList != null && photoList.Count >= 1)
                     {
+                        pd.Dismiss();
                         pd = new ProgressDialog(this, Resource.Style.StatusBarTheme);
                         pd.Window.SetBackgroundDrawable(new ColorDrawable(Color.Transparent));
                         pd.SetCancelable(false);
@@ -1286,8 +1288,11 @@ namespace SYDALIX
                                     }
                                     else
                                     {
-                                        pd.Dismiss();
-                                        common.alertDialogShow(this, "", "Mobile:UnabletoUploadFiles");
+                                        this.RunOnUiThread(() =>
+                                        {
+                                            pd.Dismiss();
+                                            common.alertDialogShow(this, "", "Mobile:UnabletoUploadFiles");
+                                        });
                                         AnalyticsManager.TrackEvents("SubmitIncidentOffline", "Fail");
                                     }
                                 });                               
@@ -1477,7 +1482,8 @@ namespace SYDALIX
             }
 
             // An item counts as uploaded only when a response came back with an empty error list.
-            // Any other reply leaves the queue as it is and shows the first error message.
+            // Any other reply leaves the queue as it is, closes the progress and shows the first
+            // error message, or a general error when no reply came.
             if ((responseModel != null) && (responseModel.Errors.Length == 0))
             {
                 if (queuedUploadMediaList != null && queuedUploadMediaList.Count > 0)
@@ -1502,7 +1508,8 @@ namespace SYDALIX
                 }
             } 
             else {
-                common.alertDialogShow(this, "MobileApp:Fail", responseModel.Errors[0].Message);
+                pd.Dismiss();
+                common.alertDialogShow(this, "MobileApp:Fail", responseModel == null ? "MobileApp:GeneralError" : responseModel.Errors[0].Message);
                 AnalyticsManager.TrackEvents("Fail", "SubmitIncidentOnline");
             }
         }

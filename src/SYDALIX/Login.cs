@@ -437,7 +437,7 @@ namespace SYDALIX
         private void customeridspinner_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
         {
             Spinner spinner = (Spinner)sender;
-            customerlicspinnertv.Text = getcustomerid;
+            customerlicspinnertv.Text = spinner.GetItemAtPosition(e.Position).ToString();
         }
         private void Textbox_TextChanged(object sender, EventArgs e)
         {
@@ -485,7 +485,6 @@ namespace SYDALIX
             }
             FetchLocalLoginInfo();
             GetLanguageStringsOffline();
-            OnDestroy();
             Intent refresh = new Intent(this, typeof(Home));
             this.StartActivity(refresh);
 
@@ -593,7 +592,8 @@ namespace SYDALIX
             preferenceEditor.PutString("UserName", usernameEt.Text);
             preferenceEditor.PutString("CustomerLicenseId", customerlicspinnertv.Text.Trim());
 
-            if (customerlicenseid.Visibility == ViewStates.Visible)
+            // With no stored licence IDs the open dropdown has no selection, and the typed ID stays.
+            if (customerlicenseid.Visibility == ViewStates.Visible && customerlicenseid.SelectedItem != null)
             {
                 if (customerlicspinnertv.Text != customerlicenseid.SelectedItem.ToString())
                 {

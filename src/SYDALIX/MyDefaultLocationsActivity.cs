@@ -15,6 +15,7 @@ using LocationsDetailAPI = SYDALIXShared.Models.LocationsDetailAPI;
 using SYDALIXShared.Services;
 using Newtonsoft.Json;
 using Plugin.Connectivity;
+using System.Threading.Tasks;
 
 namespace SYDALIX
 {
@@ -64,16 +65,15 @@ namespace SYDALIX
 
         private void defaultlocation_backbuttonClick(object sender, EventArgs e)
         {
-            // Calling OnDestroy also calls Finish, so the activity closes before the back
-            // navigation runs.
-            OnDestroy();
+            // Finish closes the activity before the back navigation runs.
+            Finish();
             OnBackButtonPressed();
         }
 
         /// <summary>
-        /// Loads the locations from the server when online and shows them
+        /// Loads the locations from the server when online, off the UI thread, and shows them
         /// </summary>
-        public void LoadLocation()
+        public async void LoadLocation()
         {
             try
             {
@@ -92,7 +92,7 @@ namespace SYDALIX
                     pd.Show();
                     // GetLocations also assigns the locations field, and LoadLocationTableView
                     // reads that field next.
-                    locations = GetLocations(Constants.UserName);
+                    await Task.Factory.StartNew(() => { locations = GetLocations(Constants.UserName); });
                     pd.Dismiss();
                 }
                 LoadLocationTableView();
@@ -100,9 +100,8 @@ namespace SYDALIX
             catch (Exception ex)
             {
                 string message = ex.Message;
-                // Errors are only written to the console, so a failed load leaves an empty list
-                // with no message.
-                Console.WriteLine("MobileApp:Error", "MobileApp:GeneralError");
+                pd?.Dismiss();
+                common.alertDialogShow(this, "MobileApp:Error", "MobileApp:GeneralError");
             }
         }
 
@@ -178,7 +177,7 @@ namespace SYDALIX
             string name = selectedLocation.Name;
             LocationTextField.Text = name;
             LocationViewSource_SelectedLocation(selectedLocation);
-            OnDestroy();
+            Finish();
             OnBackButtonPressed();
         }
 

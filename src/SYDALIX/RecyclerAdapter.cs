@@ -30,7 +30,7 @@ namespace SYDALIX
         /// </summary>
         public void delete(int position)
         {
-            peopleinvolvednames.Remove(peopleinvolvednames[position]);
+            peopleinvolvednames.RemoveAt(position);
             NotifyItemRemoved(position);//notify the adapter after removing item from position
         }
 

@@ -29,7 +29,7 @@ namespace SYDALIX
         ImageView defaultlocationbutton;
         ImageView settingsbackbutton;
         CommonFunctionality common = new CommonFunctionality(mContext);
-        public static Switch TouchIDBtn;
+        public Switch TouchIDBtn;
         SYDALIXShared.Models.LoginUserViewModel loginViewModel = new SYDALIXShared.Models.LoginUserViewModel();
         ProgressDialog pd;
         public static bool isSwitchSelected = false;
@@ -60,9 +60,10 @@ namespace SYDALIX
                 if (!e.IsChecked)
                 {
                     // The "tgpref" preference holds the switch state, and OnCreate reads it back
-                    // to restore the switch.
+                    // to restore the switch. The user's fingerprint row goes with it.
                     common.AddBooltoUserDefaults1("tgpref", false);
                     TouchIDBtn.Checked = false;
+                    SQLiteHelper.getObject.DeleteDataByQuery<TouchId>("Delete from Tbl_TouchIdDetails where UserName = ? and CustomerLicenseId = ?", Constants.UserName, Constants.CustomerLicenseId);
                 }
                 else
                 {
@@ -142,7 +143,7 @@ namespace SYDALIX
             }
             catch (Exception ex)
             {
-                Console.WriteLine("MobileApp:Error", "MobileApp:GeneralError");
+                common.alertDialogShow(this, "MobileApp:Error", "MobileApp:GeneralError");
             }
             try
             {
@@ -178,7 +179,7 @@ namespace SYDALIX
         public void SettingsBackButtonClick(object sender, EventArgs e)
         {
             OnBackButtonPressed();
-            OnDestroy();
+            Finish();
         }
         /// <summary>
         /// OnStart also runs on return from MyDefaultLocations, so a newly picked location appears

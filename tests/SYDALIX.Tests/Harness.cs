@@ -109,6 +109,14 @@ sealed class Device : IDisposable
         return Do("tap loginbuttonenabled");
     }
 
+    /// <summary>Rows of a table in the phone's database.</summary>
+    public int Rows(string table)
+    {
+        var file = Directory.GetFiles(DataDir, "SYDALIX.db3", SearchOption.AllDirectories).Single();
+        using var db = new SQLite.SQLiteConnection(file);
+        return db.ExecuteScalar<int>("select count(*) from " + table);
+    }
+
     /// <summary>Types one command, as a user would, and returns the screen after it.</summary>
     public string Do(string command)
     {

@@ -1,5 +1,4 @@
 using SkiaSharp;
-using SQLite;
 
 namespace SYDALIX.Tests;
 
@@ -62,12 +61,7 @@ public class IncidentTests
         Directory.Exists(server.File("incidents")) ? Directory.GetDirectories(server.File("incidents")).Order().ToArray() : [];
 
     /// <summary>Rows left in the phone's offline queue (incidents and their files).</summary>
-    static int Queued(Device phone)
-    {
-        var file = Directory.GetFiles(phone.DataDir, "SYDALIX.db3", SearchOption.AllDirectories).Single();
-        using var db = new SQLiteConnection(file);
-        return db.ExecuteScalar<int>("select count(*) from Incident") + db.ExecuteScalar<int>("select count(*) from IncidentFile");
-    }
+    static int Queued(Device phone) => phone.Rows("Incident") + phone.Rows("IncidentFile");
 
     /// <summary>Lets the background upload run until it has sent count incidents with a file each and emptied the queue.</summary>
     static void AwaitUpload(Server server, Device phone, int count)
@@ -170,6 +164,15 @@ public class IncidentTests
         var json = File.ReadAllText(Path.Combine(Assert.Single(Incidents(server)), "incident.json"));
         Assert.Contains("\"description\":\"\"", json);
         Assert.Contains("{\"fullName\":\"Gina Ross\"}", json);
+
+        // With neither, going on sends the report and leaves no progress spinner behind.
+        phone.Do("tap OK");
+        phone.Do("item incidentlist 1");
+        DateAndTime(phone);
+        phone.Do("tap submitincidentdonebtn");
+        var sent = phone.Do("tap Yes");
+        Assert.Contains("message: Your submission was successful.", sent);
+        Assert.DoesNotContain("--- progress ---", sent);
     }
 
     [Fact]
@@ -181,10 +184,15 @@ public class IncidentTests
         DateAndTime(phone);
         phone.Do("tap galleryorlibrary");
         var photos = Enumerable.Range(1, 11).Select(i => Photo($"many{i}.jpg", 64, 48));
-        Assert.Contains("toast: only 10 images allowed", phone.Do("pick " + string.Join(" ", photos)));
-        var refused = phone.Do("tap submitincidentdonebtn");
-        Assert.Contains("message: You can attach at most 10 files to an event.", refused);
-        Assert.Contains("ImageViewData RecyclerView 0 items", refused);
+        var picked = phone.Do("pick " + string.Join(" ", photos));
+        Assert.Contains("toast: only 10 images allowed", picked);
+        Assert.Contains("ImageViewData RecyclerView 10 items", picked);
+        phone.Do("tap camera");
+        phone.Do("camera " + Photo("eleventh.jpg", 64, 48));
+        phone.Do("tap OK");
+        var refused = phone.Do("tap Save");
+        Assert.Contains("toast: only 10 images allowed", refused);
+        Assert.Contains("ImageViewData RecyclerView 10 items", refused);
         Assert.Empty(Incidents(server));
     }
 
@@ -217,7 +225,9 @@ public class IncidentTests
         phone.Do("tap addbutton");
         phone.Do("type descriptiontext Forklift scraped the rack");
         Fill(phone, Photo("upside.jpg", 300, 200, orientation: 3));
-        Assert.Contains("message: Your event will be submitted when you are online.", phone.Do("tap submitincidentdonebtn"));
+        var queued = phone.Do("tap submitincidentdonebtn");
+        Assert.Contains("message: Your event will be submitted when you are online.", queued);
+        Assert.DoesNotContain("--- progress ---", queued);
         Assert.Contains("== Home ==", phone.Do("tap OK"));
         Assert.Equal(2, Queued(phone));
         Assert.Empty(Incidents(server));
@@ -275,5 +285,62 @@ public class IncidentTests
         Assert.Equal("200x200", Size(Path.Combine(sent[1], "1.jpg")));
         Assert.False(File.Exists(Path.Combine(sent[1], "2.jpg")));
         Assert.Equal(0, Queued(phone));
+    }
+
+    [Fact]
+    public void ReportsQueuedByTwoUsersAreSentEachUnderItsOwnUser()
+    {
+        using var server = new Server();
+        using var phone = new Device(server);
+        // Both sign in online once, so the phone keeps their passwords for the background upload.
+        var users = new[] { ("alice", "Passw0rd1", "DEMO1"), ("dave", "Passw0rd2", "ONPREM1") };
+        foreach (var (user, password, licence) in users)
+        {
+            phone.LogIn(password, user, licence);
+            phone.Do("tap logoutbtn");
+            phone.Do("tap OK");
+        }
+        phone.Do("net off");
+        foreach (var (user, password, licence) in users)
+        {
+            phone.LogIn(password, user, licence);
+            phone.Do("item incidentlist 0");
+            phone.Do("type descriptiontext By " + user);
+            DateAndTime(phone);
+            phone.Do("tap submitincidentdonebtn");
+            phone.Do("tap Yes");
+            phone.Do("tap OK");
+            phone.Do("tap logoutbtn");
+            phone.Do("tap OK");
+        }
+
+        phone.Do("net on");
+        for (int i = 0; i < 100 && Incidents(server).Length < 2; i++) Thread.Sleep(200);
+        var sent = Incidents(server);
+        Assert.Equal(2, sent.Length);
+        foreach (var incident in sent)
+        {
+            var user = File.ReadAllText(Path.Combine(incident, "incident.json")).Contains("By alice") ? "alice" : "dave";
+            Assert.Contains($"\"SubmittedBy\": \"{user}\"", File.ReadAllText(Path.Combine(incident, "meta.json")));
+        }
+    }
+
+    [Fact]
+    public void QueuedReportWaitsWhileTheServerCannotBeReached()
+    {
+        using var server = new Server();
+        using var phone = LogIn(server);
+        phone.Do("item incidentlist 0");
+        phone.Do("net off");
+        phone.Do("type descriptiontext Waiting");
+        DateAndTime(phone);
+        phone.Do("tap submitincidentdonebtn");
+        phone.Do("tap Yes");
+        server.Dispose();
+        phone.Do("net on");
+        var home = phone.Do("tap OK");
+        Assert.Contains("== Home ==", home);
+        Assert.DoesNotContain("--- progress ---", home);
+        Assert.Equal(1, phone.Rows("Incident"));
     }
 }

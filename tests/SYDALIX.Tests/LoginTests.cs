@@ -22,6 +22,8 @@ public class LoginTests
         Assert.Contains("errormessage TextView \"Invalid Username or Password\"", phone.LogIn("Wrong0ne1"));
         phone.Do("type passwordEt Passw0rd1");
         phone.Do("tap rememberme");
+        // No licence ID is stored yet: the open dropdown is empty and the typed one is used.
+        phone.Do("tap customerdropdownbutton");
         var home = phone.Do("tap loginbuttonenabled");
         Assert.Contains("== Home ==", home);
         Assert.Contains("label#0 TextView \"Hazard Observation\"", home);

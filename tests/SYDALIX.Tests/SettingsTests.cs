@@ -25,9 +25,11 @@ public class SettingsTests
         Assert.Contains("toogleswitchbtn Switch [ ]", settings);
 
         Assert.Contains("toogleswitchbtn Switch [x]", phone.Do("tap toogleswitchbtn"));
+        Assert.Equal(1, phone.Rows("Tbl_TouchIdDetails"));
         phone.Do("tap settingsbackbutton1");
         Assert.Contains("toogleswitchbtn Switch [x]", phone.Do("tap settingsbutton"));
         Assert.Contains("toogleswitchbtn Switch [ ]", phone.Do("tap toogleswitchbtn"));
+        Assert.Equal(0, phone.Rows("Tbl_TouchIdDetails"));
         phone.Do("tap settingsbackbutton1");
         Assert.Contains("toogleswitchbtn Switch [ ]", phone.Do("tap settingsbutton"));
     }
