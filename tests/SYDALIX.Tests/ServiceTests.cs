@@ -28,7 +28,6 @@ public class ServiceTests
             SQLiteHelper.sqliteHelper = null;
             new AdvancedSettingsViewModel().InsertOnPremise(new OnPremiseMSA { CustomerLicenseId = "ONPREM1", OnPremiseMSADomain = onPremise.BaseUri });
             SQLiteHelper.sqliteHelper.closedb();
-            SQLiteHelper.sqliteHelper = null;
         }
         finally
         {
