@@ -71,7 +71,7 @@ namespace SYDALIX
         public void StartSessionTimer()
         {
             activeTimer = new Timer();
-            TimeSpan timeSpan = new TimeSpan(0, 20, 0);
+            TimeSpan timeSpan = new TimeSpan(0, AppSettings.DefaultSessionExpiryTimeMinutes, 0);
             activeTimer.Interval = timeSpan.TotalMilliseconds;
             activeTimer.Enabled = true;
             activeTimer.Elapsed += ShowSessionAlert;

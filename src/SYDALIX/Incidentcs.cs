@@ -687,9 +687,9 @@ namespace SYDALIX
 
                                 if (mBitmap != null)
                                 {
-                                    // At most 10 images are kept; the toast below fires once the
+                                    // At most fileLimit (10) images are kept; the toast below fires once the
                                     // limit is reached.
-                                    if (ImagesList.Count < 10)
+                                    if (ImagesList.Count < fileLimit)
                                     {
                                         ImagesList.Add(mBitmap);
                                         addtodata_array(mBitmap);
@@ -702,7 +702,7 @@ namespace SYDALIX
                                 mRecycleView.SetLayoutManager(mLayoutManager);
                                 gallerypicAdapter = new PhotoAlbumAdapter(ImagesList, EnableImagePlaceholder);
                                 mRecycleView.SetAdapter(gallerypicAdapter);
-                                if (ImagesList.Count >= 10)
+                                if (ImagesList.Count >= fileLimit)
                                 {
                                     Toast.MakeText(this, "only 10 images allowed", ToastLength.Short).Show();
                                 }
@@ -804,8 +804,8 @@ namespace SYDALIX
             if (stream != null)
             {
                 bitmapedited = decodeBitmapFromStream(stream, 1000, 700);
-                // A new image is added only below 10; an edit replaces one already there.
-                if (ImagesList.Count < 10 || !isEditNewImage)
+                // A new image is added only below fileLimit; an edit replaces one already there.
+                if (ImagesList.Count < fileLimit || !isEditNewImage)
                 {
                     if (isEditNewImage)
                     {
@@ -867,7 +867,7 @@ namespace SYDALIX
         static Bitmap BitmapOrientation(Bitmap resizedBitmap, ExifInterface exif)
         {
             Matrix matrix = new Matrix();
-            var orientation = (Android.Media.Orientation) exif.GetAttributeInt(ExifInterface.TagOrientation, 0);
+            var orientation = (Android.Media.Orientation) exif.GetAttributeInt(ExifInterface.TagOrientation, (int)Android.Media.Orientation.Undefined);
             switch (orientation)
             {
                 case Android.Media.Orientation.Rotate180:

@@ -129,7 +129,7 @@ namespace SYDALIX
 
 
                 loginViewModel.GetRecentLoggedinUserLanguageStrings();
-                SessionManager.Instance.SessionDuration = TimeSpan.FromMinutes(20);
+                SessionManager.Instance.SessionDuration = TimeSpan.FromMinutes(AppSettings.DefaultSessionExpiryTimeMinutes);
 
                 var preferenceManager = Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(this);
                 String usernameDefault = preferenceManager.GetString("UserName", "");
