@@ -39,8 +39,8 @@ namespace SYDALIX
         {
             base.OnCreate(savedInstanceState);
 
-            var path = (string)Intent.GetStringExtra("imagePath");
-            position = (int)Intent.GetIntExtra("Position", 0);
+            var path = Intent.GetStringExtra("imagePath");
+            position = Intent.GetIntExtra("Position", 0);
             // The image is scaled to about 700 px high or 1000 px wide and turned upright from its
             // stored orientation, then re-encoded as JPEG at quality 100.
             Bitmap bitmap = decodeSampledBitmapFromFile(path, 1000, 700);

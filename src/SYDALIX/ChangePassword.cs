@@ -157,10 +157,10 @@ namespace SYDALIX
                                 pd.Dismiss();
                                 if (result.Errors[0].Message == "Mobile:Login:UserLocked")
                                 {
-                                    this.RedirectRootScreenAlert(uIStyles.AddLangStringsMessage(Convert.ToString(result.Errors[0].Message)));
+                                    this.RedirectRootScreenAlert(uIStyles.AddLangStringsMessage(result.Errors[0].Message));
                                 }
                                 else
-                                    this.RedirectRootScreenAlert(uIStyles.AddLangStringsMessage(Convert.ToString(result.Errors[0].Message)));
+                                    this.RedirectRootScreenAlert(uIStyles.AddLangStringsMessage(result.Errors[0].Message));
                             }
                             else
                             {
@@ -229,7 +229,7 @@ namespace SYDALIX
             Android.App.AlertDialog alert = alertDiag.Create();
             alert.SetTitle(uIStyles.AddLangStringsMessage("MobileApp:Fail"));
             // Shows the first error from the last result, not the message argument.
-            alert.SetMessage(uIStyles.AddLangStringsMessage(Convert.ToString(result.Errors[0].Message)));
+            alert.SetMessage(uIStyles.AddLangStringsMessage(result.Errors[0].Message));
             alert.SetButton(uIStyles.AddLangStringsMessage("MobileApp:OK"), (c, ev) =>
             {
                 Intent intentBack = new Intent(this, typeof(Settings));

@@ -45,7 +45,7 @@ namespace SYDALIX
             login = new Login(selectedItem, isOpenFromSession);
             forgotPassword = new ForgotPassword(selectedItem, isOpenFromSession);
             string item = tabledata[position];
-            string data = tabledata[position].ToString();
+            string data = tabledata[position];
             View view = convertView;
             if (view == null)
                 view = context.LayoutInflater.Inflate(Android.Resource.Layout.SimpleListItem1, null);

@@ -82,7 +82,7 @@ namespace SYDALIX
             SettingsButton.Click += SettingsButton_TouchUpInside; 
             Reportanevent = (TextView)FindViewById(Resource.Id.fragmentlabel);
             DeptLabel = (TextView)FindViewById(Resource.Id.tasklistdept);
-            eventlist = (ListView)FindViewById<ListView>(Resource.Id.incidentlist);
+            eventlist = FindViewById<ListView>(Resource.Id.incidentlist);
             dropdownbtn = FindViewById<ImageView>(Resource.Id.homedropdownbtn);
             dropdownbtn.Click += openlistview;
             dropdownbtnclose = FindViewById<ImageView>(Resource.Id.homedropdownbtnclose);

@@ -278,7 +278,7 @@ namespace SYDALIX
             touchidimg.Click += OnTouchIdLogin;
 
             usernameEt = FindViewById<EditText>(Resource.Id.usernameEt);
-            usernameEt.Text = common.GetStringFromUserDefaults("UserName").ToString();
+            usernameEt.Text = common.GetStringFromUserDefaults("UserName");
             usernameEt.TextChanged += Textbox_TextChanged; ;
 
             passwordEt = FindViewById<EditText>(Resource.Id.passwordEt);
@@ -319,7 +319,7 @@ namespace SYDALIX
                     common.AddStringToUserDefaults(usernameEt.Text, "UserName");
 
                     //Test
-                    var result = common.GetStringFromUserDefaults("UserName").ToString();
+                    var result = common.GetStringFromUserDefaults("UserName");
                 }
                 else
                 {
@@ -335,8 +335,7 @@ namespace SYDALIX
             if (getUsernameandLicenseId != null && getUsernameandLicenseId.Count > 0)
             {
                     usernameEt.Text = getUsernameandLicenseId.Keys.First();
-                    usernameEt.Text = common.GetStringFromUserDefaults("UserName")
-                            .ToString();
+                    usernameEt.Text = common.GetStringFromUserDefaults("UserName");
                     
                         customerlicspinnertv.Text = getUsernameandLicenseId.Values.First();
                         isCheckboxSelected = true;
@@ -344,8 +343,7 @@ namespace SYDALIX
             else if (Constants.AllCustomerLicenseIds != null && Constants.AllCustomerLicenseIds.Any())
             {
                 customerlicspinnertv.Text = Constants.AllCustomerLicenseIds.First();
-                usernameEt.Text = common.GetStringFromUserDefaults("UserName")
-                            .ToString();
+                usernameEt.Text = common.GetStringFromUserDefaults("UserName");
             }
 
             List<UserLoggedInDetails> logins = loginViewModel.UserLoggedInDetails();
@@ -683,7 +681,7 @@ namespace SYDALIX
                         }
                         else
                         {
-                            errormessage.Text = uIStyles.AddLangStringsMessage(Convert.ToString(loginResponseModel.error_description));
+                            errormessage.Text = uIStyles.AddLangStringsMessage(loginResponseModel.error_description);
                         }
                         AnalyticsManager.TrackEvents("OnlineLogin", "Fail");
                         return;
@@ -738,7 +736,7 @@ namespace SYDALIX
                     else
                     {
                         pd.Dismiss();
-                        Console.WriteLine(uIStyles.AddLangStringsMessage(Convert.ToString(entropyVersionResponseModel.Errors[0].Message)));
+                        Console.WriteLine(uIStyles.AddLangStringsMessage(entropyVersionResponseModel.Errors[0].Message));
                         AnalyticsManager.TrackEvents("OnlineLogin", "Fail");
                     }
 

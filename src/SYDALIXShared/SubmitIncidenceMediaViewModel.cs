@@ -50,7 +50,7 @@ namespace SYDALIXShared
                             string rContent = await response.Content.ReadAsStringAsync();
                             // The response body is parsed whatever the HTTP status, so error
                             // details come only from the JSON.
-                            responseObj = JsonConvert.DeserializeObject<ResponseModel>(rContent.ToString());
+                            responseObj = JsonConvert.DeserializeObject<ResponseModel>(rContent);
 
                         }
                         catch (Exception ex)
@@ -93,7 +93,7 @@ namespace SYDALIXShared
                         {
                             response = await client.PostAsync(Utilities.GetMSABaseURL(CustomerLicenseId) + "submitincident/" + incidentId + "/file", content);
                             string rContent = await response.Content.ReadAsStringAsync();
-                            responseObj = JsonConvert.DeserializeObject<ResponseModel>(rContent.ToString());
+                            responseObj = JsonConvert.DeserializeObject<ResponseModel>(rContent);
 
                         }
                         catch (Exception ex)
