@@ -138,8 +138,8 @@ namespace SYDALIX
                         submitIncident.UpdateIncident(incidents[i].ID, response.IncidentDetails.Id);
                         for (int j = 0; j < incidents.Count; j++)
                         {
-                            var incidentid = incidentFile.UpdateIncidentFile(incidents[i].ID);
-                            if (incidentid)
+                            var isFileUpdated = incidentFile.UpdateIncidentFile(incidents[i].ID);
+                            if (isFileUpdated)
                             {
                                 var incidentID = incidentFile.GetIncidentId(incidents[i].ID);
                                 if (incidentID > 0)
@@ -148,10 +148,9 @@ namespace SYDALIX
 
                                     if (incident != null && incident.Any())
                                     {
-                                        int m1 = incident.Count;
-                                        for (int m2 = 0; m2 < m1; m2++)
+                                        for (int m = 0; m < incident.Count; m++)
                                         {
-                                            var incidentfile = incidentFile.GetPendingIncidentFiles(incident[m2].ID);
+                                            var incidentfile = incidentFile.GetPendingIncidentFiles(incident[m].ID);
                                             if (incidentfile != null && incidentfile.Count > 0
                                                 && incidentfile.Any() && accessToken != null)
                                             {
@@ -159,11 +158,11 @@ namespace SYDALIX
                                                 // recorded for its own incident.
                                                 for (int n = 0; n < incidentfile.Count; n++)
                                                 {
-                                                    var id = incident[m2].EntropyIncidentId;
-                                                    await submitIncidenceMediaViewModel.UploadMediaOffline(id, incident[m2].UserName, incident[m2].CustomerLicenseId, "Bearer " + accessToken, incidentfile[n]);
+                                                    var id = incident[m].EntropyIncidentId;
+                                                    await submitIncidenceMediaViewModel.UploadMediaOffline(id, incident[m].UserName, incident[m].CustomerLicenseId, "Bearer " + accessToken, incidentfile[n]);
                                                 }
 
-                                                string query = string.Format("delete  from Incident where ID= '" + incident[m2].ID + "'");
+                                                string query = string.Format("delete  from Incident where ID= '" + incident[m].ID + "'");
                                                 var queryresponse = sQLiteHelper.QueryDatabase<SubmitIncident>(query);
                                                 Console.WriteLine(queryresponse);
                                                 // Clearing the token stops media uploads in every

@@ -72,10 +72,10 @@ namespace SYDALIX
 
         public void AddDefaultStrings()
         {
-            var _dictionary = Constants.LangStrings;
+            var langStrings = Constants.LangStrings;
 
             // Labels keep their layout text when no language strings have been loaded.
-            if (_dictionary != null && _dictionary.Count > 0)
+            if (langStrings != null && langStrings.Count > 0)
             {
                 uIStyles.AddLangStringsToLabel("MobileApp:Change:Password", txtchangepassword, false, "");
                 uIStyles.AddLangStringsToText("MobileApp:Current:Password", currentpassword);
@@ -205,7 +205,7 @@ namespace SYDALIX
             }
         }
 
-        private void RedirectPreviousScreenAlert(string v)
+        private void RedirectPreviousScreenAlert(string message)
         {
             AlertDialog.Builder builder = new AlertDialog.Builder(this);
             AlertDialog alert = builder.Create();

@@ -200,21 +200,21 @@ namespace SYDALIX
             if (locationDetails.SubLocations != null && locationDetails.SubLocations.Any())
             {
 
-                for (int settingIndex = 0; settingIndex < locationDetails.SubLocations.Length; settingIndex++)
+                for (int subLocationIndex = 0; subLocationIndex < locationDetails.SubLocations.Length; subLocationIndex++)
                 {
-                    SYDALIXShared.Models.LocationsDetailAPI setting = locationDetails.SubLocations[settingIndex];
+                    SYDALIXShared.Models.LocationsDetailAPI subLocation = locationDetails.SubLocations[subLocationIndex];
 
                     var location = new LocationViewCell.Location()
                     {
-                        Id = setting.Id,
-                        ParentId = setting.ParentId,
-                        Name = setting.Name,
-                        Type = setting.Type,
+                        Id = subLocation.Id,
+                        ParentId = subLocation.ParentId,
+                        Name = subLocation.Name,
+                        Type = subLocation.Type,
                         Level = index
                     };
 
                     locationsList.Add(location);
-                    structureLocation(setting, index + 1);
+                    structureLocation(subLocation, index + 1);
                 }
             }
         }
@@ -229,18 +229,18 @@ namespace SYDALIX
             LocationArray = _locations;
             locationsList = new List<LocationViewCell.Location>();
 
-            for (int settingIndex = 0; settingIndex < LocationArray.Length; settingIndex++)
+            for (int locationIndex = 0; locationIndex < LocationArray.Length; locationIndex++)
             {
-                SYDALIXShared.Models.LocationsDetailAPI Location = LocationArray[settingIndex];
+                SYDALIXShared.Models.LocationsDetailAPI rootLocation = LocationArray[locationIndex];
 
 
                 var location = new LocationViewCell.Location()
                 {
-                    Id = Location.Id,
-                    ParentId = Location.ParentId,
-                    Name = Location.Name,
-                    Type = Location.Type,
-                    Level = Location.Level
+                    Id = rootLocation.Id,
+                    ParentId = rootLocation.ParentId,
+                    Name = rootLocation.Name,
+                    Type = rootLocation.Type,
+                    Level = rootLocation.Level
                 };
 
                 // A root without a name is left out, but its sub-locations are still added.
@@ -249,7 +249,7 @@ namespace SYDALIX
                     locationsList.Add(location);
                 }
 
-                structureLocation(LocationArray[settingIndex], location.Level + 1);
+                structureLocation(LocationArray[locationIndex], location.Level + 1);
             }
 
             return locationsList;

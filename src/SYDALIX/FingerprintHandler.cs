@@ -16,11 +16,11 @@ namespace SYDALIX
         public FingerprintHandler()
         {
         }
-        public void StartAuthentication(FingerprintManager fingerprintManager, FingerprintManager.CryptoObject cryptoObject, Context loginv)
+        public void StartAuthentication(FingerprintManager fingerprintManager, FingerprintManager.CryptoObject cryptoObject, Context context)
         {
             CancellationSignal cancellationSignal = new CancellationSignal();
 
-            if (ContextCompat.CheckSelfPermission(loginv, Android.Manifest.Permission.UseFingerprint) != Android.Content.PM.Permission.Granted)
+            if (ContextCompat.CheckSelfPermission(context, Android.Manifest.Permission.UseFingerprint) != Android.Content.PM.Permission.Granted)
             {
                 return;
             }

@@ -244,11 +244,11 @@ namespace SYDALIX
                     string dataFromPrefs = common.GetStringFromSharedPreference("AccessTokenResponseModel");
                     if (dataFromPrefs != null)
                     {
-                        AccessTokenResponseModel acessModelFromPrefsl = JsonConvert.DeserializeObject<AccessTokenResponseModel>(dataFromPrefs);
-                        if (acessModelFromPrefsl != null)
+                        AccessTokenResponseModel accessTokenModel = JsonConvert.DeserializeObject<AccessTokenResponseModel>(dataFromPrefs);
+                        if (accessTokenModel != null)
                         {
                             List<AccessTokenResponseModel> accessModel = new List<AccessTokenResponseModel>();
-                            accessModel.Add(acessModelFromPrefsl);
+                            accessModel.Add(accessTokenModel);
                             Constants.AccessTokenResponseModel = accessModel;
                         }
                     }

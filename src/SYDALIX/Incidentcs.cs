@@ -535,11 +535,11 @@ namespace SYDALIX
                 }
                 locationViewSource = new LocationViewSource(this, Hierarchylocations);
                 locspinner.Adapter = locationViewSource;
-                locspinner.ItemSelected += new EventHandler<AdapterView.ItemSelectedEventArgs>(spinner_ItemSelected1);
+                locspinner.ItemSelected += new EventHandler<AdapterView.ItemSelectedEventArgs>(locspinner_ItemSelected);
             }
         }
 
-        void spinner_ItemSelected1(object sender, AdapterView.ItemSelectedEventArgs e)
+        void locspinner_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
         {
             Spinner spinner = (Spinner)sender;
             // e.Position indexes Hierarchylocations, which is valid only while the spinner adapter
@@ -1046,8 +1046,8 @@ namespace SYDALIX
                 description.Text = "";
             }
 
-            var loadingtext = HomeIncidenceTableView.selectedEventType;
-            submitIncident.EventTypeKey = loadingtext.Key;
+            var selectedEventType = HomeIncidenceTableView.selectedEventType;
+            submitIncident.EventTypeKey = selectedEventType.Key;
             submitIncident.Description = description.Text;
             submitIncident.CreatedDate = common.FormatDateTime(DateTime.Now);
             submitIncident.CreatedBy = Constants.UserName;
@@ -1073,7 +1073,7 @@ namespace SYDALIX
             pd.SetProgressStyle(ProgressDialogStyle.Spinner);
             pd.Show();
 
-            var loadingtext1 = HomeIncidenceTableView.selectedEventType;
+            var selectedEventType = HomeIncidenceTableView.selectedEventType;
             // Location, date and time are required. The branches below choose a message that names
             // whichever of them is missing.
             if (!string.IsNullOrEmpty(locationspinnertv.Text.Trim()) && !string.IsNullOrEmpty(datetime.Text.Trim()) && !string.IsNullOrEmpty(displaytime.Text.Trim()))
@@ -1137,19 +1137,19 @@ namespace SYDALIX
             }
             else if (!string.IsNullOrEmpty(locationspinnertv.Text.Trim()))
             {
-                var message = string.Format("{0} {1} {2} {3}", uIStyles.AddLangStringsMessage("MobileApp:Please:complete"), uIStyles.AddLangStringsMessage("MobileApp:Date:and:Time"), loadingtext1.Name, uIStyles.AddLangStringsMessage("MobileApp:To:proceed"));
+                var message = string.Format("{0} {1} {2} {3}", uIStyles.AddLangStringsMessage("MobileApp:Please:complete"), uIStyles.AddLangStringsMessage("MobileApp:Date:and:Time"), selectedEventType.Name, uIStyles.AddLangStringsMessage("MobileApp:To:proceed"));
                 pd.Dismiss();
                 common.alertDialogShow(this, "", message);
             }
             else if (!string.IsNullOrEmpty(datetime.Text.Trim()) && !string.IsNullOrEmpty(displaytime.Text.Trim()))
             {
-                var message = string.Format("{0} {1} {2} {3}", uIStyles.AddLangStringsMessage("MobileApp:Please:complete"), uIStyles.AddLangStringsMessage("MobileApp:Location"), loadingtext1.Name, uIStyles.AddLangStringsMessage("MobileApp:To:proceed"));
+                var message = string.Format("{0} {1} {2} {3}", uIStyles.AddLangStringsMessage("MobileApp:Please:complete"), uIStyles.AddLangStringsMessage("MobileApp:Location"), selectedEventType.Name, uIStyles.AddLangStringsMessage("MobileApp:To:proceed"));
                 pd.Dismiss();
                 common.alertDialogShow(this, "", message);
             }
             else
             {
-                var message = string.Format("{0} {1} {2}, {3} {4} {5}", uIStyles.AddLangStringsMessage("MobileApp:Please:complete"), uIStyles.AddLangStringsMessage("MobileApp:Location"), loadingtext1.Name, uIStyles.AddLangStringsMessage("MobileApp:Date:and:Time"), loadingtext1.Name, uIStyles.AddLangStringsMessage("MobileApp:To:proceed"));
+                var message = string.Format("{0} {1} {2}, {3} {4} {5}", uIStyles.AddLangStringsMessage("MobileApp:Please:complete"), uIStyles.AddLangStringsMessage("MobileApp:Location"), selectedEventType.Name, uIStyles.AddLangStringsMessage("MobileApp:Date:and:Time"), selectedEventType.Name, uIStyles.AddLangStringsMessage("MobileApp:To:proceed"));
                 pd.Dismiss();
                 common.alertDialogShow(this, "", message);
             }
@@ -1206,8 +1206,8 @@ namespace SYDALIX
                         pd.Dismiss();
                         alertDialog.Dispose();
                     });
-                    Dialog Active = alertDialog.Create();
-                    Active.Show();
+                    Dialog dialog = alertDialog.Create();
+                    dialog.Show();
                 }
 
             }

@@ -767,8 +767,8 @@ namespace SYDALIX
             {
                 LogoutIfAppVesrionInvalid();
             });
-            AlertDialog dialog4 = builder.Create();
-            dialog4.Show();
+            AlertDialog alert = builder.Create();
+            alert.Show();
         }
 
         public void LogoutIfAppVesrionInvalid()

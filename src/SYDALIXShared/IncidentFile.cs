@@ -130,12 +130,12 @@ namespace SYDALIXShared
         /// The parameter is matched against IncidentID, so every attachment of that incident is
         /// marked uploaded at once.
         /// </summary>
-        public bool UpdateIncidentFile(int ID)
+        public bool UpdateIncidentFile(int incidentID)
         {
             try
             {
                 sQLiteHelper = SYDALIXShared.SQLiteHelper.getObject;
-                string query = string.Format("update IncidentFile set IsUploaded=1 where IncidentID='{0}' ", ID);
+                string query = string.Format("update IncidentFile set IsUploaded=1 where IncidentID='{0}' ", incidentID);
                 var value = sQLiteHelper.UpdateDataByQuery<IncidentFile>(query);
 
                 query = string.Format("select* from IncidentFile ");
@@ -153,7 +153,7 @@ namespace SYDALIXShared
         /// pending, so a partly sent incident keeps all its rows. Returns false when rows are still
         /// pending or nothing was deleted.
         /// </summary>
-        public bool DeleteIncidentFile(int ID)
+        public bool DeleteIncidentFile(int incidentID)
         {
             var value = false;
 
@@ -161,12 +161,12 @@ namespace SYDALIXShared
             {
 
                 sQLiteHelper = SYDALIXShared.SQLiteHelper.getObject;
-                string query1 = string.Format("select * from IncidentFile where IncidentID={0} and IsUploaded=0", ID);
-                var list = sQLiteHelper.QueryDatabase<IncidentFile>(query1);
+                string pendingQuery = string.Format("select * from IncidentFile where IncidentID={0} and IsUploaded=0", incidentID);
+                var list = sQLiteHelper.QueryDatabase<IncidentFile>(pendingQuery);
 
                 if (list != null && list.Count == 0)
                 {
-                    var query = string.Format("delete from IncidentFile where IsUploaded=1 and  IncidentID={0} ", ID);
+                    var query = string.Format("delete from IncidentFile where IsUploaded=1 and  IncidentID={0} ", incidentID);
                     value = sQLiteHelper.DeleteDataByQuery<IncidentFile>(query);
                 }
                 return value;
@@ -208,7 +208,7 @@ namespace SYDALIXShared
         /// Selects by IncidentID, so the result is the argument itself when a row exists and 0
         /// otherwise.
         /// </summary>
-        public int GetIncidentId(int IncidentFileID)
+        public int GetIncidentId(int incidentID)
         {
             var ID = 0;
             try
@@ -216,7 +216,7 @@ namespace SYDALIXShared
                 sQLiteHelper = SYDALIXShared.SQLiteHelper.getObject;
                 if (sQLiteHelper.TableExists<IncidentFile>(nameof(IncidentFile)))
                 {
-                    string query = string.Format("Select IncidentID from IncidentFile where IncidentID='{0}' ", IncidentFileID);
+                    string query = string.Format("Select IncidentID from IncidentFile where IncidentID='{0}' ", incidentID);
                     var records = sQLiteHelper.QueryDatabase<IncidentFile>(query);
                     if (records != null && records.Count > 0)
                     {

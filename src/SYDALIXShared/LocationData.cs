@@ -63,7 +63,7 @@ namespace SYDALIXShared
         /// </summary>
         public LocationData QueryData(string userName, string customerLicenseId)
         {
-            LocationData List = new LocationData();
+            LocationData locationData = new LocationData();
             try
             {
                 sQLiteHelper = SYDALIXShared.SQLiteHelper.getObject;
@@ -75,7 +75,7 @@ namespace SYDALIXShared
                     var records = sQLiteHelper.QueryDatabase<LocationData>(query, userName, customerLicenseId);
                     if (records != null && records.Count > 0)
                     {
-                        List = records[0];
+                        locationData = records[0];
                     }
                 }
             }
@@ -83,7 +83,7 @@ namespace SYDALIXShared
             {
                 throw ex;
             }
-            return List;
+            return locationData;
         }
 
         /// <summary>

@@ -70,7 +70,7 @@ namespace SYDALIXShared
         /// </summary>
         public OnPremiseMSA GetOnPremise(string customerLicenseId)
         {
-            var List = new OnPremiseMSA();
+            var onPremiseMSA = new OnPremiseMSA();
             try
             {
                 sQLiteHelper = SYDALIXShared.SQLiteHelper.getObject;
@@ -81,7 +81,7 @@ namespace SYDALIXShared
                     var records = sQLiteHelper.QueryDatabase<OnPremiseMSA>(query, customerLicenseId);
                     if (records != null && records.Count > 0)
                     {
-                        List = records[0];
+                        onPremiseMSA = records[0];
                     }
                 }
             }
@@ -89,7 +89,7 @@ namespace SYDALIXShared
             {
                 throw ex;
             }
-            return List;
+            return onPremiseMSA;
         }
 
         /// <summary>

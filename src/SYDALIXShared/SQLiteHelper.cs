@@ -186,21 +186,21 @@ namespace SYDALIXShared
         #region UPDATE
         public bool UpdateDataByQuery<T>(string query) where T : new()
         {
-            bool isdeleted = false;
+            bool isUpdated = false;
             try
             {
-                int numberOfRowsDeleted = 0;
+                int numberOfRowsUpdated = 0;
 
 
-                numberOfRowsDeleted = db.Execute(query);
-                if ((numberOfRowsDeleted != 0) || (numberOfRowsDeleted > 0))
-                    isdeleted = true;
+                numberOfRowsUpdated = db.Execute(query);
+                if ((numberOfRowsUpdated != 0) || (numberOfRowsUpdated > 0))
+                    isUpdated = true;
             }
             catch (Exception ex)
             {
                 throw ex;
             }
-            return isdeleted;
+            return isUpdated;
         }
 
         public bool UpdateDataByQuery<T>(string query, params object[] args) where T : new()

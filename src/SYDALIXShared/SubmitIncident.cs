@@ -73,11 +73,11 @@ namespace SYDALIXShared
                     // string literal. A null argument formats as empty text, so it matches only
                     // rows holding an empty string.
                     string query = string.Format("Select UserName, CustomerLicenseId,IncidentData  from Incident where UserName='{0}' and CustomerLicenseId='{1}'", userName?.Replace("'", "''"), customerLicenseId?.Replace("'", "''"));
-                    List<SubmitIncident> users = sQLiteHelper.QueryDatabase<SubmitIncident>(query);
+                    List<SubmitIncident> incidents = sQLiteHelper.QueryDatabase<SubmitIncident>(query);
 
-                    if (users != null && users.Count > 0)
+                    if (incidents != null && incidents.Count > 0)
                     {
-                        submitincident = users[0];
+                        submitincident = incidents[0];
                         return submitincident;
                     }
                     return submitincident;
@@ -103,11 +103,11 @@ namespace SYDALIXShared
                 if (sQLiteHelper.TableExists<SubmitIncident>("Incident"))
                 {
                     string query = string.Format("select ID, UserName, CustomerLicenseId,IncidentData from Incident where IsUploaded=0 order by ID");
-                    List<SubmitIncident> users = sQLiteHelper.QueryDatabase<SubmitIncident>(query);
+                    List<SubmitIncident> incidents = sQLiteHelper.QueryDatabase<SubmitIncident>(query);
 
-                    if (users != null && users.Count > 0)
+                    if (incidents != null && incidents.Count > 0)
                     {
-                        submitincident = users;
+                        submitincident = incidents;
                         return submitincident;
                     }
                     return submitincident;
@@ -136,11 +136,11 @@ namespace SYDALIXShared
                 if (sQLiteHelper.TableExists<SubmitIncident>("Incident"))
                 {
                     string query = string.Format("select ID, UserName, CustomerLicenseId,IncidentData from Incident order by ID");
-                    List<SubmitIncident> users = sQLiteHelper.QueryDatabase<SubmitIncident>(query);
+                    List<SubmitIncident> incidents = sQLiteHelper.QueryDatabase<SubmitIncident>(query);
 
-                    if (users != null && users.Count > 0)
+                    if (incidents != null && incidents.Count > 0)
                     {
-                        submitincident = users[0];
+                        submitincident = incidents[0];
                         return submitincident;
                     }
                     return submitincident;
@@ -170,11 +170,11 @@ namespace SYDALIXShared
                     // EntropyIncidentId is selected here because callers need the server ID that
                     // UpdateIncident recorded.
                     string query = string.Format("select ID,EntropyIncidentId, UserName, CustomerLicenseId,IncidentData from Incident where IsUploaded=1 and ID={0}", id);
-                    List<SubmitIncident> users = sQLiteHelper.QueryDatabase<SubmitIncident>(query);
+                    List<SubmitIncident> incidents = sQLiteHelper.QueryDatabase<SubmitIncident>(query);
 
-                    if (users != null && users.Count > 0)
+                    if (incidents != null && incidents.Count > 0)
                     {
-                        submitincident = users[0];
+                        submitincident = incidents[0];
                         return submitincident;
                     }
                     return submitincident;
@@ -199,11 +199,11 @@ namespace SYDALIXShared
                 {
                     // Only the incident's own columns, once per incident, whatever number of files it has.
                     string query = string.Format("select distinct inc.* from Incident inc inner join IncidentFile incf on inc.ID=incf.IncidentID  where incf.IsUploaded=1 ");
-                    List<SubmitIncident> users = sQLiteHelper.QueryDatabase<SubmitIncident>(query);
+                    List<SubmitIncident> incidents = sQLiteHelper.QueryDatabase<SubmitIncident>(query);
 
-                    if (users != null && users.Count > 0)
+                    if (incidents != null && incidents.Count > 0)
                     {
-                        submitincident = users;
+                        submitincident = incidents;
                         return submitincident;
                     }
                     return submitincident;
@@ -295,8 +295,8 @@ namespace SYDALIXShared
             {
                 sQLiteHelper = SQLiteHelper.getObject;
                 string query = "select seq as ID from sqlite_sequence where name='Incident'";
-                List<SubmitIncident> user = sQLiteHelper.QueryDatabase<SubmitIncident>(query);
-                id = user[0].ID;
+                List<SubmitIncident> incidents = sQLiteHelper.QueryDatabase<SubmitIncident>(query);
+                id = incidents[0].ID;
 
             }
             catch (Exception ex)

@@ -38,14 +38,14 @@ namespace SYDALIXShared
                 };
                 // The base URL is picked per licence id, so an on-premise domain replaces the
                 // default host when one is set.
-                LocationResponseModel sessionModel = RequestHelper.GetResponse<LocationResponseModel>(new RequestParams()
+                LocationResponseModel response = RequestHelper.GetResponse<LocationResponseModel>(new RequestParams()
                 {
                     Url = Utilities.GetMSABaseURL(Constants.CustomerLicenseId) + "Locations?username=" + Uri.EscapeDataString(username),
                     AdditionalHeaders = headers,
                     Method = eHttpMethod.GET,
                     ContentType = eContentType.JSON
                 });
-                return sessionModel;
+                return response;
             }
             catch (Exception ex)
             {
@@ -66,7 +66,7 @@ namespace SYDALIXShared
                      { "CustomerLicenseId", customerLicenseId },
                     { "Authorization", accessToken }
                 };
-                IncidentResponseModel sessionModel = RequestHelper.GetResponse<IncidentResponseModel>(new RequestParams()
+                IncidentResponseModel response = RequestHelper.GetResponse<IncidentResponseModel>(new RequestParams()
                 {
                     Url = Utilities.GetMSABaseURL(customerLicenseId) + "submitincident",
                     AdditionalHeaders = headers,
@@ -74,7 +74,7 @@ namespace SYDALIXShared
                     PostData = this,
                     ContentType = eContentType.JSON
                 });
-                return sessionModel;
+                return response;
             }
             catch (Exception ex)
             {
@@ -96,7 +96,7 @@ namespace SYDALIXShared
                      {"Authorization" , "Bearer " + accessToken},
                      {"ID", Convert.ToString(id)}
                 };
-                IncidentResponseModel sessionModel = RequestHelper.GetResponse<IncidentResponseModel>(new RequestParams()
+                IncidentResponseModel response = RequestHelper.GetResponse<IncidentResponseModel>(new RequestParams()
                 {
                     Url = Utilities.GetMSABaseURL(customerLicenseId) + "submitincident",
                     AdditionalHeaders = headers,
@@ -104,7 +104,7 @@ namespace SYDALIXShared
                     PostData = this,
                     ContentType = eContentType.JSON
                 });
-                return sessionModel;
+                return response;
             }
                 
             catch (Exception ex)

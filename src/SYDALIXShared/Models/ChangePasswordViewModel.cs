@@ -23,7 +23,7 @@ namespace SYDALIXShared.Models
 					{ "Authorization", Constants.AccessToken }
 				};
 				// The whole object, UserName included, is sent as the JSON body.
-				ChangePasswordModel sessionModel = RequestHelper.GetResponse<ChangePasswordModel>(new RequestParams
+				ChangePasswordModel response = RequestHelper.GetResponse<ChangePasswordModel>(new RequestParams
 				{
 					Url = Utilities.GetMSABaseURL(Constants.CustomerLicenseId) + "changepassword",
 					AdditionalHeaders = headers,
@@ -31,7 +31,7 @@ namespace SYDALIXShared.Models
 					PostData = change,
 					ContentType = eContentType.JSON
 				});
-				return sessionModel;
+				return response;
 			}
 			catch (Exception ex)
 			{

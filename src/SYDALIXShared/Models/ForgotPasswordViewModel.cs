@@ -22,7 +22,7 @@ namespace SYDALIXShared.Models
 				{
 					{ "CustomerLicenseId", CustomerLicenseId }
 				};
-				ResponseModel sessionModel = RequestHelper.GetResponse<ResponseModel>(new RequestParams
+				ResponseModel response = RequestHelper.GetResponse<ResponseModel>(new RequestParams
 				{
 					Url = Utilities.GetMSABaseURL(Constants.CustomerLicenseId) + "forgotpassword",
 					AdditionalHeaders = headers,
@@ -30,7 +30,7 @@ namespace SYDALIXShared.Models
 					PostData = this,
 					ContentType = eContentType.JSON
 				});
-				return sessionModel;
+				return response;
 			}
 			catch (Exception ex)
 			{

@@ -24,14 +24,14 @@ namespace SYDALIXShared.ViewModel
                     { "Authorization", Constants.AccessToken },
                     { "CustomerLicenseId", Constants.CustomerLicenseId }
                 };
-                HomeIncidenceResponseModel sessionModel = RequestHelper.GetResponse<HomeIncidenceResponseModel>(new RequestParams
+                HomeIncidenceResponseModel response = RequestHelper.GetResponse<HomeIncidenceResponseModel>(new RequestParams
                 {
                     Url = Utilities.GetMSABaseURL(Constants.CustomerLicenseId) + string.Format("eventtypes?username={0}", Uri.EscapeDataString(Constants.UserName)),
                     AdditionalHeaders = headers,
                     Method = eHttpMethod.GET,
                     ContentType = eContentType.JSON
                 });
-                return sessionModel;
+                return response;
             }
             catch (Exception ex)
             {
