@@ -126,7 +126,6 @@ namespace SYDALIX
             {
                 for (int i = 0; i < incidents.Count; i++)
                 {
-                    var data = incidents[i].IncidentData;
 
                     submitIncidentViewModel = JsonConvert.DeserializeObject<SubmitIncidentViewModel>(incidents[i].IncidentData);
                     IncidentResponseModel response = SubmitIncident(accessToken, incidents[i].CustomerLicenseId, submitIncidentViewModel, incidents[i].ID);
@@ -220,7 +219,6 @@ namespace SYDALIX
         public IncidentResponseModel SubmitIncident(string accessToken, string customerLicenseId, SubmitIncidentViewModel submitIncidentViewModel, int id)
         {
             Dictionary<string, string> additionalHeaders = new Dictionary<string, string> { { "CustomerLicenseId", customerLicenseId }, { "Authorization", "Bearer " + accessToken }, { "ID", id.ToString() } };
-            var data = JsonConvert.SerializeObject(submitIncidentViewModel);
             var param = new RequestParams
             {
                 Url = Utilities.GetMSABaseURL(customerLicenseId) + "submitincident",

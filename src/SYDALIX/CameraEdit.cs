@@ -76,9 +76,8 @@ namespace SYDALIX
             // is still passed to the listener either way.
             args.Cancel = !Intent.GetBooleanExtra("CamaraPicked", false);
 
-            Stream s = args.Stream;
 
-            listeners.Edited_img_to_save(args.Stream, position != 0 ? position : 0, Intent.GetBooleanExtra("NewImage", false), Intent.GetBooleanExtra("CamaraPicked", false));
+            listeners.Edited_img_to_save(args.Stream, position, Intent.GetBooleanExtra("NewImage", false), Intent.GetBooleanExtra("CamaraPicked", false));
             OnBackPressed();
         }
 

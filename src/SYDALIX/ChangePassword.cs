@@ -53,7 +53,6 @@ namespace SYDALIX
             ChangePasswordButton1.SetAllCaps(false);
             settingsbackbtn = FindViewById<ImageView>(Resource.Id.settingsbackbtn);
             settingsbackbtn.Click += ChangepasswordBackButtonClick;
-            string password = currentpassword.Text;
 
             ChangePasswordButton.Click += ChangePasswordButton_TouchUpInside;
             ChangePasswordButton1.Click += ChangePasswordButton_TouchUpInside;

@@ -44,7 +44,6 @@ namespace SYDALIX
             bool isOpenFromSession = false;
             login = new Login(selectedItem, isOpenFromSession);
             forgotPassword = new ForgotPassword(selectedItem, isOpenFromSession);
-            string item = tabledata[position];
             string data = tabledata[position];
             View view = convertView;
             if (view == null)

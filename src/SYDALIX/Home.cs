@@ -215,7 +215,6 @@ namespace SYDALIX
         }
             catch (Exception ex)
             {
-                 string Exception = ex.Message;
                  pd?.Dismiss();
             }
     }

@@ -212,7 +212,6 @@ namespace SYDALIX
 
         public void AddDefaultStrings()
         {
-            var loadingtext = HomeIncidenceTableView.selectedEventType;
             String Category_same_Name = getstring;
             var Langstrings = Constants.LangStrings;
             if (Langstrings != null && Langstrings.Count > 0)
@@ -339,8 +338,6 @@ namespace SYDALIX
 
         private void MAdapter_ItemClick(object sender, int e)
         {
-            var position = e + 1;
-
         }
 
         /// <summary>
@@ -364,7 +361,6 @@ namespace SYDALIX
                 recyclerview_adapter = new RecyclerAdapter(peopleinvolvednames);
                 peopleinvolvedlist.SetAdapter(recyclerview_adapter);
             }
-            var length = peopleinvolvednames.Count;
             PeopleViewHolder.mcont(mContext, peopleinvolvednames);
             recyclerview_adapter.NotifyDataSetChanged();
 

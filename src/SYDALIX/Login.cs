@@ -148,8 +148,6 @@ namespace SYDALIX
             }
             catch (Exception ex)
             {
-                String check = ex.Message;
-
             }
         }
        
@@ -318,8 +316,6 @@ namespace SYDALIX
                     isCheckboxSelected = !isCheckboxSelected;
                     common.AddStringToUserDefaults(usernameEt.Text, "UserName");
 
-                    //Test
-                    var result = common.GetStringFromUserDefaults("UserName");
                 }
                 else
                 {
@@ -515,7 +511,6 @@ namespace SYDALIX
                         username = getUsernameandLicenseId.Keys.First();
                         customerlicid = getUsernameandLicenseId.Values.First();
                         
-                        var errorKEY = getUsernameandLicenseId.Values.First();
 
                         rememberme.Checked = true;
                         usernameEt.Text = username;
@@ -863,7 +858,6 @@ namespace SYDALIX
             }
             catch (Exception ex)
             {
-                var a = ex.Message;
             }
 
         }
@@ -1028,7 +1022,6 @@ namespace SYDALIX
             }
             catch (Exception ex)
             {
-                var exceptionstring = ex.Message;
             }
         }
 

@@ -99,7 +99,6 @@ namespace SYDALIX
             }
             catch (Exception ex)
             {
-                string message = ex.Message;
                 pd?.Dismiss();
                 common.alertDialogShow(this, "MobileApp:Error", "MobileApp:GeneralError");
             }

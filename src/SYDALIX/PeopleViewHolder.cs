@@ -48,7 +48,6 @@ namespace SYDALIX
         }
         private void Delete(object sender, EventArgs e)
         {
-          Java.Lang.String msg = new Java.Lang.String("Remove button clicked");
             // Deleting goes through Incidentcs with the row's current position, not through this
             // holder's own adapter.
             Incidentcs.deleteadaptor(Position);

@@ -123,7 +123,6 @@ namespace SYDALIX
             forwardbutton.Click += Reg_timezone_Click;
             registerbackbutton = FindViewById<ImageView>(Resource.Id.registerbackbutton);
             registerbackbutton.Click += Registerbackbutton;
-            var currentdate = DateTime.Now.ToString();
             alreadyhaveaccount = FindViewById<TextView>(Resource.Id.alreadyhaveaccount);
             alreadyhaveaccount.Click += onTapOfAlreadyHaveAccount;
             registerButton = FindViewById<Button>(Resource.Id.registerButton);

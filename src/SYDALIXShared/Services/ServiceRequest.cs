@@ -28,7 +28,6 @@ namespace SYDALIXShared.Services
                     // The wait is 30000 ms, which is 30 seconds.
                     client.Timeout = TimeSpan.FromMilliseconds(30000);
 
-                    var method = getHttpMethod(ReqParams.Method);
 
                     HttpRequestMessage request = new HttpRequestMessage(getHttpMethod(ReqParams.Method), ReqParams.Url);
 
@@ -88,7 +87,6 @@ namespace SYDALIXShared.Services
                                             }
                                             catch (Exception ex)
                                             {
-                                                String m = ex.Message;
                                                 throw;
                                             }
                                             break;
@@ -111,7 +109,6 @@ namespace SYDALIXShared.Services
                     }
                     catch (Exception ex)
                     {
-                        var m = ex.Message;
                         throw ex;
                     }
                 }
